@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TrackIndex : MonoBehaviour {
+
+	public int indexInChampionship;
+
+}

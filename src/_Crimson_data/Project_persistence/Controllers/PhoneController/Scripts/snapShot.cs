@@ -1,0 +1,152 @@
+using UnityEngine;
+using System.Collections;
+
+
+[System.Serializable]
+public class snapShot{
+    
+
+    // Position and Rotation
+    public float px = 0f;
+    public float py = 0f;
+    public float pz = 0f;
+    public float qx = 0f;
+    public float qy = 0f;
+    public float qz = 0f;
+    public float qw = 0f;
+    // Velocity and Angular Velocity
+    public float vx = 0f;
+    public float vy = 0f;
+    public float vz = 0f;
+    public float vax = 0f;
+    public float vay = 0f;
+    public float vaz = 0f;
+    // Movement info
+    public float motorSpeed = 0f;
+    public float carSpeed = 0f;
+    public float slideSpeed = 0f;
+    public float steer = 0f;
+    public long score = 0;
+    public int gear = 0;
+
+
+    Hashtable json = new Hashtable();
+
+    public snapShot(){
+    }
+
+    // Get and Set for pos and rot Using Vector3 and Quaternion
+    public Vector3 pos(){
+        return new Vector3(px, py, pz);
+    }
+    
+    public Quaternion rot(){
+        return new Quaternion(qx, qy, qz, qw);
+    }
+
+    public Vector3 vel(){
+        return new Vector3(vx, vy, vz);
+    }
+
+    public Vector3 avel(){
+        return new Vector3(vax, vay, vaz);
+    }
+
+    public void pos(Vector3 v3pos){
+        px = v3pos.x;
+        py = v3pos.y;
+        pz = v3pos.z;
+    }
+    
+    public void rot(Quaternion quat){
+        qx = quat.x;
+        qy = quat.y;
+        qz = quat.z;
+        qw = quat.w;
+    }
+
+    public void vel(Vector3 v3vel){
+        vx = v3vel.x;
+        vy = v3vel.y;
+        vz = v3vel.z;
+    }
+
+    public void avel(Vector3 v3avel){
+        vax = v3avel.x;
+        vay = v3avel.y;
+        vaz = v3avel.z;
+    }
+
+    // Sets the snapshot variables to a Hashable Type,
+    // This can be used for custom JSON Serialization
+    public Hashtable SerializedJSON(){
+
+        json.Clear();
+
+        json.Add("px", System.Convert.ToSingle(px).ToString());
+        json.Add("py", System.Convert.ToSingle(py).ToString());
+        json.Add("pz", System.Convert.ToSingle(pz).ToString());
+
+        json.Add("qx", System.Convert.ToSingle(qx).ToString());
+        json.Add("qy", System.Convert.ToSingle(qy).ToString());
+        json.Add("qz", System.Convert.ToSingle(qz).ToString());
+        json.Add("qw", System.Convert.ToSingle(qw).ToString());
+
+        json.Add("vx", System.Convert.ToSingle(vx).ToString());
+        json.Add("vy", System.Convert.ToSingle(vy).ToString());
+        json.Add("vz", System.Convert.ToSingle(vz).ToString());
+
+        json.Add("vax", System.Convert.ToSingle(vax).ToString());
+        json.Add("vay", System.Convert.ToSingle(vay).ToString());
+        json.Add("vaz", System.Convert.ToSingle(vaz).ToString());
+
+        json.Add("motor_speed", System.Convert.ToSingle(motorSpeed).ToString());
+        json.Add("car_speed", System.Convert.ToSingle(carSpeed).ToString());
+        json.Add("slide_speed", System.Convert.ToSingle(slideSpeed).ToString());
+        json.Add("steer", System.Convert.ToSingle(steer).ToString());
+        json.Add("score", score.ToString());
+        json.Add("gear", gear.ToString());
+        json.Add("timestamp", string.Format("{0:F2}", (float)(Time.time * 1000d)));
+
+        return json;
+
+    }
+
+    // Reads custom JSON into the snapshot variables
+    public Hashtable DeserializedJSON(string jsonString){
+
+        try {
+
+            Hashtable JSON = MiniJsonExtensions.hashtableFromJson(jsonString);
+            float.TryParse(JSON["px"] as string, out px);
+            float.TryParse(JSON["py"] as string, out py);
+            float.TryParse(JSON["pz"] as string, out pz);
+            float.TryParse(JSON["qx"] as string, out qx);
+            float.TryParse(JSON["qy"] as string, out qy);
+            float.TryParse(JSON["qz"] as string, out qz);
+            float.TryParse(JSON["qw"] as string, out qw);
+            float.TryParse(JSON["vx"] as string, out vx);
+            float.TryParse(JSON["vy"] as string, out vy);
+            float.TryParse(JSON["vz"] as string, out vz);
+            float.TryParse(JSON["vax"] as string, out vax);
+            float.TryParse(JSON["vay"] as string, out vay);
+            float.TryParse(JSON["vaz"] as string, out vaz);
+            float.TryParse(JSON["motor_speed"] as string, out motorSpeed);
+            float.TryParse(JSON["car_speed"] as string, out carSpeed);
+            float.TryParse(JSON["slide_speed"] as string, out slideSpeed);
+            float.TryParse(JSON["steer"] as string, out steer);
+            long.TryParse(JSON["score"] as string, out score);
+            int.TryParse(JSON["gear"] as string, out gear);
+            double gametime = 0;
+            double.TryParse(JSON["timestamp"] as string, out gametime);
+            return JSON;
+
+        } catch (System.Exception ex) {
+
+            Debug.Log(ex.Message);
+
+            return null;
+        }
+    }
+
+}
