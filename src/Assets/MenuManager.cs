@@ -21,7 +21,7 @@ public partial class MenuManager : MonoBehaviour
         
         for (i = 0; i < scores.Count; i++)
         {
-            JObject json = JSON.Parse(scores[i].GetJsonDoc());
+            JSONNode json = JSON.Parse(scores[i].GetJsonDoc());
             leaderboardClones[i].SetActive(true);
 
             FindChildGOByName(leaderboardClones[i], "labelRank").GetComponent<UILabel>().text = (startingPoint + (i + 1)) + string.Empty;

@@ -795,11 +795,12 @@ public partial class MenuManager : MonoBehaviour
     {
       startingPoint = 0;
     }
-    for (i = startingPoint; i < playerFilteredScores.Count; i++)
+    playerFilteredScores = playerFilteredScores.GetRange(startingPoint, Math.Min(leaderboardClones.Length, playerFilteredScores.Count - startingPoint));
+    for (i = 0; i < playerFilteredScores.Count; i++)
     {
       leaderboardClones[i].SetActive(true);
 
-      FindChildGOByName(leaderboardClones[i], "labelRank").GetComponent<UILabel>().text = (i + 1) + string.Empty;
+      FindChildGOByName(leaderboardClones[i], "labelRank").GetComponent<UILabel>().text = (startingPoint + i + 1) + string.Empty;
       FindChildGOByName(leaderboardClones[i], "labelUsername").GetComponent<UILabel>().text = playerFilteredScores[i].playerName;
 
       UISprite spriteCar = FindChildGOByName(leaderboardClones[i], "spriteCar").GetComponent<UISprite>();

@@ -502,7 +502,7 @@ public partial class MenuManager : MonoBehaviour
             {
                 // We are changing the weight reduction of the current vehicle.
                 // All the index tuning belongs to weight reductions.
-                originalIndex = indexPerfExhaust;
+                originalIndex = indexPerfWeightRed;
                 
 				thumbSprites[0].width = 120;
 				thumbSprites[0].height = 120;

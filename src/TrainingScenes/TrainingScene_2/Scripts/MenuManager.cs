@@ -11,7 +11,13 @@ using UnityEngine.Events;
 
 public enum MenuMode
 {
-	intro, idle, select, buy
+	intro, idle, select, buy,
+	mainMenu, bottomMenu, carSelection, trackSelection, careerSelection, tuningSelection, customizationSelection,
+	performanceSelection, handlingSelection, transmissionSelection, bodyColorSelection, vinylSelection,
+	rimSelection, rimColorSelection, tireSelection, engineSelection, turboSelection, turboPurchase,
+	firmwareSelection, airIntakeSelection, exhaustSelection, weightRedSelection, suspHeightSelection,
+	shiftTimeSelection, camberSelection, steeringAngleSelection, weightDistrSelection,
+	gearRatiosSelection, tireTypeSelection
 }
 
 public partial class MenuManager : MonoBehaviour
@@ -867,15 +873,6 @@ public partial class MenuManager : MonoBehaviour
 		Cloud.Provider.OnCloudLoadComplete -= OnCloudLoadComplete;
 		Cloud.Provider.OnCloudSaveComplete -= OnCloudSaveComplete;
 		Cloud.Provider.OnInitializeComplete -= OnInitializeComplete;
-	}
-	
-	public struct PlayerLocalScore
-	{
-		public int rank;
-		public string name;
-		public int score;
-		public string timeElapsed;
-		public string countryCode;
 	}
 	
 	private static List<PlayerLocalScore> playerLocalScores = new List<PlayerLocalScore>(10);

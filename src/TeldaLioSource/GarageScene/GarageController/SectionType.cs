@@ -1,0 +1,3 @@
+public enum SectionType {
+	tireTuningSection = 4
+}
