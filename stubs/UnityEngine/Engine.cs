@@ -8,7 +8,7 @@ namespace UnityEngine {
 	public static class Engine {
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
+		static readonly List<Object> pendingDestroys = new List<Object>();
 		static readonly Dictionary<int, Action> scenes = new Dictionary<int, Action>();
 		static readonly Dictionary<(Type, string), MethodInfo> lifecycle = new Dictionary<(Type, string), MethodInfo>();
 		internal static int pendingLevel = -1;
@@ -44,9 +44,9 @@ namespace UnityEngine {
 			StepCoroutines(false);
 			CallAll("LateUpdate");
 			StepCoroutines(true);
-			List<KeyValuePair<Object, float>> due = pendingDestroys.FindAll(d => d.Value <= Time.time);
-			pendingDestroys.RemoveAll(d => d.Value <= Time.time);
-			foreach (KeyValuePair<Object, float> d in due) DestroyNow(d.Key);
+			Object[] due = pendingDestroys.ToArray();
+			pendingDestroys.Clear();
+			foreach (Object o in due) DestroyNow(o);
 			if (pendingLevel >= 0) LoadLevelNow();
 			Input.EndFrame();
 		}
@@ -187,8 +187,8 @@ namespace UnityEngine {
 		}
 
 		// --- destroying ---
-		internal static void ScheduleDestroy(Object o, float t) {
-			if (o != null) pendingDestroys.Add(new KeyValuePair<Object, float>(o, Time.time + t));
+		internal static void ScheduleDestroy(Object o) {
+			if (o != null) pendingDestroys.Add(o);
 		}
 
 		internal static void DestroyNow(Object o) {

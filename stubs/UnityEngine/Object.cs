@@ -18,13 +18,10 @@ namespace UnityEngine {
 		public static implicit operator bool(Object o) { return o != null; }
 		public override bool Equals(object o) { return o is Object ob ? this == ob : o == null && destroyed; }
 		public override int GetHashCode() { return base.GetHashCode(); }
-		public int GetInstanceID() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		public static void Destroy(Object o) { Engine.ScheduleDestroy(o, 0f); }
-		public static void Destroy(Object o, float t) { Engine.ScheduleDestroy(o, t); }
-		public static void DestroyObject(Object o) { Engine.ScheduleDestroy(o, 0f); }
-		public static void DestroyObject(Object o, float t) { Engine.ScheduleDestroy(o, t); }
+		public static void Destroy(Object o) { Engine.ScheduleDestroy(o); }
+		public static void DestroyObject(Object o) { Engine.ScheduleDestroy(o); }
 		public static void DestroyImmediate(Object o) { Engine.DestroyNow(o); }
 		public static void DontDestroyOnLoad(Object o) {
 			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
@@ -35,50 +32,44 @@ namespace UnityEngine {
 			foreach (Object o in Engine.FindAll(type)) return o;
 			return null;
 		}
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object[] FindObjectsOfType(Type type) {
 			List<Object> found = Engine.FindAll(type);
 			Array a = Array.CreateInstance(type, found.Count);
 			for (int i = 0; i < found.Count; i++) a.SetValue(found[i], i);
 			return (Object[])a;
 		}
-		public static T[] FindObjectsOfType<T>() where T : Object { return (T[])FindObjectsOfType(typeof(T)); }
 
 		public static Object Instantiate(Object original) {
-			if (original is GameObject go) return Cloner.Clone(go, null);
-			if (original is Component c) {
-				Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-				Cloner.Clone(c.gameObject, map);
-				return (Object)map[c];
-			}
-			Object copy = original is Material m ? new Material(m) : (Object)original.MemberwiseClone();
-			copy.name = original.name + "(Clone)";
-			return copy;
+			Transform t = original is GameObject g ? g.transform : (original as Component)?.transform;
+			return t != null ? Instantiate(original, t.position, t.rotation) : Cloner.CopyAsset(original);
 		}
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-			Object copy = Instantiate(original);
-			Transform t = copy is GameObject g ? g.transform : (copy as Component)?.transform;
-			if (t != null) { t.position = position; t.rotation = rotation; }
-			return copy;
+			GameObject go = original as GameObject ?? (original as Component)?.gameObject;
+			if (go == null) return Cloner.CopyAsset(original);
+			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+			Cloner.Clone(go, map, position, rotation);
+			return (Object)map[original];
 		}
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
 	}
 
 	// Deep copy of a GameObject tree; fields that point into the original tree are pointed at the copies.
 	static class Cloner {
-		internal static GameObject Clone(GameObject original, Dictionary<object, object> map) {
-			map = map ?? new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-			Transform ot = original.transform;
+		internal static Object CopyAsset(Object original) {
+			Object copy = original is Material m ? new Material(m) : (Object)MemberwiseCopy(original);
+			copy.name = original.name + "(Clone)";
+			return copy;
+		}
+
+		// The copy is placed at the scene root and wakes up (when active) already at its given pose.
+		internal static void Clone(GameObject original, Dictionary<object, object> map, Vector3 position, Quaternion rotation) {
 			GameObject root = CopyTree(original, map, null);
 			root.name = original.name + "(Clone)";
-			root.transform.localPosition = ot.position;
-			root.transform.localRotation = ot.rotation;
-			root.transform.localScale = ot.lossyScale;
+			root.transform.localPosition = position;
+			root.transform.localRotation = rotation;
+			root.transform.localScale = original.transform.lossyScale;
 			foreach (object copy in new List<object>(map.Values))
 				if (copy is Component c && !(c is Transform)) RemapFields(c, map, new HashSet<object>(ReferenceEqualityComparer.Instance));
 			Engine.Refresh(root);
-			return root;
 		}
 
 		static GameObject CopyTree(GameObject o, Dictionary<object, object> map, Transform parent) {
