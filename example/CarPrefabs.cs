@@ -88,6 +88,7 @@ public static class CarPrefabs {
 		cameras.cameras = new MyCamera[] {
 			new MyCamera { type = CarCameras.Types.SmoothLookAt, distance = 6f, height = 2f },
 			new MyCamera { type = CarCameras.Types.FixedTo, position = hood, target = hood, distance = 0f, height = 0f },
+			new MyCamera { type = CarCameras.Types.StandStill, distance = 10f, height = 3f, isReplay = true, isSelectable = false, isForRaceStart = false },
 			new MyCamera { type = CarCameras.Types.FreeOrbit, distance = 8f, height = 3f, isForRaceStart = false }
 		};
 		return car;

@@ -16,6 +16,7 @@ public static class Host {
 		Submits.Clear();
 		Engine.RegisterScene(0, BootScene.Build);
 		Engine.RegisterScene(1, MenuScene.Build);
+		TrackScene.Register();
 		GameData.RegisterArt();
 		CarPrefabs.Register();
 		Application.LoadLevel(0);
@@ -44,6 +45,8 @@ public static class Host {
 				case "drive": result = RaceActions.Drive(Number(w[1]), Number(w[2]), Number(w[3])); break;
 				case "enter": result = RaceActions.Enter(w[1]); break;
 				case "collide": result = RaceActions.Collide(w[1]); break;
+				case "tap": result = RaceActions.Tap(Number(w[1]), Number(w[2])); break;
+				case "drag": result = RaceActions.Drag(w[1], Number(w[2]), Number(w[3])); break;
 				default: return "unknown action: " + w[0];
 			}
 			Run(3);
@@ -97,7 +100,8 @@ public static class Host {
 			if (sprite != null && sprite.spriteName != string.Empty) sprites.Append(" " + name + "=" + sprite.spriteName);
 			if (toggle != null && toggle.value) toggles.Append(" " + g.name);
 		}
-		return labels.ToString() + sprites + toggles;
+		Camera view = Camera.main;
+		return labels.ToString() + sprites + toggles + (view != null ? "\ncamera: " + view.name + " at " + view.transform.position : string.Empty);
 	}
 
 	// The object of that name (or path "parent/child"), an active one if there is one.

@@ -17,6 +17,8 @@ public class CarController : MonoBehaviour {
 	public float sign;
 
 	protected virtual void FixedUpdate() {
+		// the camera key (C), as UnityCar's controllers read it
+		if (Input.GetKeyDown(KeyCode.C)) changeCameraInput = true;
 		if (started) {
 			throttle = throttleInput;
 			brake = brakeInput;

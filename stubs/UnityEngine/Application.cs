@@ -41,14 +41,16 @@ namespace UnityEngine {
 		public static int masterTextureLimit { get; set; }
 	}
 
+	// Calls do nothing; a call that gives a Java object gives an empty one, so that calls on it do nothing too.
 	public class AndroidJavaObject : IDisposable {
 		public AndroidJavaObject(string className, params object[] args) { }
 		public void Call(string methodName, params object[] args) { }
-		public T Call<T>(string methodName, params object[] args) { return default(T); }
+		public T Call<T>(string methodName, params object[] args) { return Nothing<T>(); }
 		public void CallStatic(string methodName, params object[] args) { }
-		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-		public T GetStatic<T>(string fieldName) { return default(T); }
+		public T CallStatic<T>(string methodName, params object[] args) { return Nothing<T>(); }
+		public T GetStatic<T>(string fieldName) { return Nothing<T>(); }
 		public void Dispose() { }
+		static T Nothing<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(string.Empty) : default(T); }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject {

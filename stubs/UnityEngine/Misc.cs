@@ -5,7 +5,7 @@ namespace UnityEngine {
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 
-	public enum KeyCode { None = 0, Escape = 27, UpArrow = 273, DownArrow = 274, F1 = 282 }
+	public enum KeyCode { None = 0, Escape = 27, C = 99, UpArrow = 273, DownArrow = 274, F1 = 282 }
 
 	public struct LayerMask {
 		// Unity's built-in layers; a name that is not defined gives -1, as in Unity.

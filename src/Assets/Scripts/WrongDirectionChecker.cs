@@ -42,6 +42,7 @@ public class WrongDirectionChecker : MonoBehaviour {
 			}
 		}
 
-		wrongDirection = Vector3.Dot(velocity, direction) < 0;
+		// clearly against the path (more than about 95 degrees off it); across it, at a corner, is not the wrong way
+		wrongDirection = Vector3.Dot(velocity.normalized, direction.normalized) < -0.1f;
 	}
 }

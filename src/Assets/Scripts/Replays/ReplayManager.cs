@@ -137,8 +137,11 @@ public class ReplayManager : MonoBehaviour {
 		isPlaying = true;
 	}
 
+	// Stops the ghost. The replay of the race (after InitReplay) goes on: the race calls this every step once it has ended.
 	public void StopPlayback() {
-		isPlaying = false;
+		if (isGhostMode) {
+			isPlaying = false;
+		}
 	}
 
 	// Copies the recorded steps [startRecordPoint, endRecordPoint) to the playback data
