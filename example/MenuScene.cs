@@ -209,7 +209,7 @@ public static class MenuScene {
 
 	// For each Unity object field (of those named, if any) that the scene has not set yet, a widget named after the field.
 	// Not PersistentData, which the scripts find, nor the car, which the menu loads.
-	static void Fill(MonoBehaviour target, Transform parent, params string[] only) {
+	internal static void Fill(MonoBehaviour target, Transform parent, params string[] only) {
 		foreach (FieldInfo field in target.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
 			Type type = field.FieldType;
 			if (field.GetValue(target) != null || type == typeof(PersistentData) || field.Name == "currentVehicle") continue;
@@ -252,17 +252,17 @@ public static class MenuScene {
 		return source;
 	}
 
-	static UISprite Sprite(Transform parent, string name, string sprite) {
+	internal static UISprite Sprite(Transform parent, string name, string sprite) {
 		UISprite s = Child<UISprite>(parent, name);
 		s.spriteName = sprite;
 		return s;
 	}
 
-	static T Child<T>(Transform parent, string name) where T : Component {
+	internal static T Child<T>(Transform parent, string name) where T : Component {
 		return Child(parent, name).AddComponent<T>();
 	}
 
-	static GameObject Child(Transform parent, string name, bool active = true) {
+	internal static GameObject Child(Transform parent, string name, bool active = true) {
 		GameObject g = new GameObject(name);
 		g.transform.parent = parent;
 		g.SetActive(active);

@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using UnityEngine;
 using WellFired;
+using static MenuScene;
 
 // The track scenes (levels 2, 3 and 4: the levelIndex of each track in GameData), as a scene file holds them: the ground
 // (start line, checkpoints in their container, waypoints, walls, replay camera zones, a grandstand, particles, light), the
@@ -221,17 +222,6 @@ public static class TrackScene {
 		}
 	}
 
-	// For each Unity object field (of those named, if any) not set yet, a child named after the field.
-	static void Fill(MonoBehaviour target, Transform parent, params string[] only) {
-		foreach (FieldInfo field in target.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance)) {
-			Type type = field.FieldType;
-			if (field.GetValue(target) != null || type == typeof(PersistentData) || only.Length > 0 && Array.IndexOf(only, field.Name) < 0) continue;
-			if (type == typeof(GameObject)) field.SetValue(target, Child(parent, field.Name));
-			else if (type == typeof(Transform)) field.SetValue(target, Child(parent, field.Name).transform);
-			else if (typeof(Component).IsAssignableFrom(type)) field.SetValue(target, Child(parent, field.Name).AddComponent(type));
-		}
-	}
-
 	static GameObject Waypoints(string name, Vector3[] path, bool reversed) {
 		GameObject container = new GameObject(name);
 		container.AddComponent<WaypointEditor>();
@@ -293,28 +283,11 @@ public static class TrackScene {
 		return label;
 	}
 
-	static UISprite Sprite(Transform parent, string name, string sprite) {
-		UISprite s = Child<UISprite>(parent, name);
-		s.spriteName = sprite;
-		return s;
-	}
-
 	static GameObject Place(string name, Transform parent, Vector3 position, Quaternion rotation) {
 		GameObject g = new GameObject(name);
 		g.transform.parent = parent;
 		g.transform.position = position;
 		g.transform.rotation = rotation;
-		return g;
-	}
-
-	static T Child<T>(Transform parent, string name) where T : Component {
-		return Child(parent, name).AddComponent<T>();
-	}
-
-	static GameObject Child(Transform parent, string name, bool active = true) {
-		GameObject g = new GameObject(name);
-		g.transform.parent = parent;
-		g.SetActive(active);
 		return g;
 	}
 }
