@@ -33,16 +33,20 @@ public static class GameData {
 			new TireType { name = "Drift", frontForwardGrip = 1f, frontSidewaysGrip = 1f, rearForwardGrip = 0.9f, rearSidewaysGrip = 0.85f },
 			new TireType { name = "Slick", frontForwardGrip = 1.1f, frontSidewaysGrip = 1.1f, rearForwardGrip = 1.1f, rearSidewaysGrip = 1.1f }
 		};
-		data.tracks = new Track[] {
-			new Track { locked = false, name = "Training Ground", spriteName = "Track_Training", id = "training", time = "", cost = 0, trainingTrack = true, freerideMode = true, numberOfLaps = 1, levelIndex = 2 },
-			new Track { locked = false, name = "Harbor Docks", spriteName = "Track_Docks", id = "docks", time = "", cost = 0, numberOfLaps = 2, timeLimitForBonus = 100, levelIndex = 3 },
-			new Track { locked = true, name = "Mountain Pass", spriteName = "Track_Mountain", id = "mountain", time = "", cost = 40000, numberOfLaps = 2, timeLimitForBonus = 120, inverseDirection = true, levelIndex = 4 }
-		};
+		data.tracks = Tracks();
 		data.championships = new Championship[] {
 			new Championship { locked = false, name = "Rookie", cup = Championship.Medal.none, minCupForPrevChampToUnlock = Championship.Medal.none,
 				tracks = new Championship.Track[] { Stage(1, 60000, 40000, 20000), Stage(2, 70000, 45000, 25000) } },
 			new Championship { locked = true, name = "Pro", cup = Championship.Medal.none, minCupForPrevChampToUnlock = Championship.Medal.bronze,
 				tracks = new Championship.Track[] { Stage(2, 150000, 100000, 60000), Stage(1, 140000, 90000, 50000) } }
+		};
+	}
+
+	static Track[] Tracks() {
+		return new Track[] {
+			new Track { locked = false, name = "Training Ground", spriteName = "Track_Training", id = "training", time = "", cost = 0, trainingTrack = true, freerideMode = true, numberOfLaps = 1, levelIndex = 2 },
+			new Track { locked = false, name = "Harbor Docks", spriteName = "Track_Docks", id = "docks", time = "", cost = 0, numberOfLaps = 2, timeLimitForBonus = 100, levelIndex = 3 },
+			new Track { locked = true, name = "Mountain Pass", spriteName = "Track_Mountain", id = "mountain", time = "", cost = 40000, numberOfLaps = 2, timeLimitForBonus = 120, inverseDirection = true, levelIndex = 4 }
 		};
 	}
 
@@ -87,7 +91,7 @@ public static class GameData {
 			texturePathBodyColor = path + "_Body",
 			cameraPosRot = new CameraPosRot { cameraPosition = new CameraPosRot.CameraPosition(0f, 1.2f, 5.5f), cameraEulerAngles = new CameraPosRot.CameraEulerAngles(10f, 200f, 0f) },
 			customizations = c,
-			tracksBestResult = new TrackBestResult[0]
+			tracksBestResult = System.Array.ConvertAll(Tracks(), t => new TrackBestResult { name = t.name, id = t.id })
 		};
 	}
 

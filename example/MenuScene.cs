@@ -165,15 +165,27 @@ public static class MenuScene {
 
 		menu.lockedPanel = Child(ui, "lockedPanel", false);
 		Child<UILabel>(menu.lockedPanel.transform, "Label");
-		Child<UIButton>(menu.lockedPanel.transform, "OkButton");
-		Child<UIButton>(menu.lockedPanel.transform, "CancelButton");
+		PanelButton(menu.lockedPanel, "OkButton", menuObject, "OnDialogOkClick", true);
+		PanelButton(menu.lockedPanel, "CancelButton", menuObject, "OnDialogCancelClick", true);
 		menu.buyPanel = Child(ui, "buyPanel", false);
 		menu.buyLabel = Child<UILabel>(menu.buyPanel.transform, "buyLabel");
+		PanelButton(menu.buyPanel, "OkButton", menuObject, "OnBuyOkClick", false);
+		PanelButton(menu.buyPanel, "CancelButton", menuObject, "OnBuyCancelClick", true);
 		menu.InAppPurchasePanel = Child(ui, "InAppPurchasePanel", false);
 		Child<UILabel>(menu.InAppPurchasePanel.transform, "Title").text = "Coin Shop";
 		Child<Ads>(menu.InAppPurchasePanel.transform, "AdBanner").gameObject.AddComponent<UISprite>().spriteName = "RemoveAds";
+		foreach (string coins in new[] { "500000", "2000000", "5000000", "15000000", "30000000" })
+			PanelButton(menu.InAppPurchasePanel, "Buy" + coins + "CoinsButton", menuObject, "OnBuy" + coins + "CoinsClick", false);
+		PanelButton(menu.InAppPurchasePanel, "RestoreButton", menuObject, "OnRestorePurchases", false);
+		PanelButton(menu.InAppPurchasePanel, "CloseButton", menuObject, string.Empty, true);
 		foreach (string panel in new[] { "buyPanelFreeVersion", "SubmitScorePanel", "exitPanel", "adSampleTexture" })
 			typeof(MenuManager).GetField(panel).SetValue(menu, Child(ui, panel, false));
+		PanelButton(menu.buyPanelFreeVersion, "OkButton", menuObject, "OnFullVersionClick", true);
+		PanelButton(menu.buyPanelFreeVersion, "CancelButton", menuObject, string.Empty, true);
+		PanelButton(menu.SubmitScorePanel, "OkButton", menuObject, "SubmitScore", true);
+		PanelButton(menu.SubmitScorePanel, "CancelButton", menuObject, string.Empty, true);
+		PanelButton(menu.exitPanel, "OkButton", menuObject, "ExitApplication", false);
+		PanelButton(menu.exitPanel, "CancelButton", menuObject, string.Empty, true);
 
 		menu.cashRoot = Child(ui, "cashRoot");
 		menu.cashLabel = Child<UILabel>(menu.cashRoot.transform, "cashLabel");
@@ -218,6 +230,32 @@ public static class MenuScene {
 			else if (type == typeof(Transform)) field.SetValue(target, Child(parent, field.Name).transform);
 			else if (typeof(Component).IsAssignableFrom(type)) field.SetValue(target, Child(parent, field.Name).AddComponent(type));
 		}
+	}
+
+	// A panel's button: sends its handler to the menu (none if empty) and, if asked, then closes the panel.
+	static void PanelButton(GameObject panel, string name, GameObject menu, string handler, bool close) {
+		GameObject button = Button(panel.transform, name, menu, handler);
+		if (close) Activate(button, panel, false);
+	}
+
+	internal static GameObject Button(Transform parent, string name, GameObject target, string function) {
+		return Button(Child(parent, name), function, target);
+	}
+
+	internal static GameObject Button(GameObject button, string function, GameObject target) {
+		if (button.GetComponent<UIButton>() == null) button.AddComponent<UIButton>();
+		UIButtonMessage message = button.AddComponent<UIButtonMessage>();
+		message.target = target;
+		message.functionName = function;
+		return button;
+	}
+
+	internal static GameObject Activate(GameObject button, GameObject target, bool state) {
+		if (button.GetComponent<UIButton>() == null) button.AddComponent<UIButton>();
+		UIButtonActivate activate = button.AddComponent<UIButtonActivate>();
+		activate.target = target;
+		activate.state = state;
+		return button;
 	}
 
 	static UIGrid Row(Transform parent, string grid, string entry, string picture, out GameObject reference) {

@@ -117,6 +117,7 @@ public static class TrackScene {
 		race.bestScoreLabel = Child<UILabel>(Child(topLeft, "BestScorePanel").transform, "bestScoreLabel");
 		race.totalPointsLabel = manager.totalPointsLabel = Child<UILabel>(topLeft, "totalPointsLabel");
 		Button(topLeft, "PauseButton", raceObject, "EnablePauseMode");
+		Button(hud, "ReplayPauseButton", raceObject, "ToggleReplayStatus");
 		race.counter = Child<UILabel>(hud, "counter");
 		race.timeLeftTimer = Child<UILabel>(hud, "timeLeftTimer");
 		race.timeLeftTimer.gameObject.SetActive(false);
@@ -182,7 +183,6 @@ public static class TrackScene {
 		GameObject stats = Child(ui, "RaceStatsPanel", false);
 		Fill(stats.AddComponent<RaceStatsManager>(), stats.transform);
 		Button(stats.transform, "ReplayButton", raceObject, "StartReplay");
-		Button(stats.transform, "ReplayPauseButton", raceObject, "ToggleReplayStatus");
 		Button(stats.transform, "StatsRestartButton", raceObject, "RestartRace");
 		Button(stats.transform, "StatsMainMenuButton", raceObject, "MainMenu");
 		race.raceStatsPanel = manager.raceStatsPanel = stats;
@@ -255,26 +255,6 @@ public static class TrackScene {
 		texture.transform.localScale = new Vector3(0.1f, 0.1f, 1f);
 		texture.gameObject.SetActive(false);
 		return texture;
-	}
-
-	static GameObject Button(Transform parent, string name, GameObject target, string function) {
-		return Button(Child(parent, name), function, target);
-	}
-
-	static GameObject Button(GameObject button, string function, GameObject target) {
-		if (button.GetComponent<UIButton>() == null) button.AddComponent<UIButton>();
-		UIButtonMessage message = button.AddComponent<UIButtonMessage>();
-		message.target = target;
-		message.functionName = function;
-		return button;
-	}
-
-	static GameObject Activate(GameObject button, GameObject target, bool state) {
-		if (button.GetComponent<UIButton>() == null) button.AddComponent<UIButton>();
-		UIButtonActivate activate = button.AddComponent<UIButtonActivate>();
-		activate.target = target;
-		activate.state = state;
-		return button;
 	}
 
 	static UILabel Label(Transform parent, string name, string text) {

@@ -24,6 +24,12 @@ public class MenuJobTests {
 		Assert.Equal(name, Play.Label("welcomePlayerName"));
 		Assert.Equal("5000", Play.Label("cashLabel"));
 		Assert.Equal("2/3", Play.Label("vehiclesUnlockedLabel"));
+
+		// a first run that saved nothing: the next one starts with the starting cash too
+		Play.NewDevice();
+		Play.Start();
+		Play.Restart();
+		Assert.Equal("150000", Play.Label("cashLabel"));
 	}
 
 	[Fact]
@@ -113,8 +119,11 @@ public class MenuJobTests {
 		Play.Start(Race, Next, "send MenuManager OnRightClick", "send MenuManager OnBuyClick");
 		Assert.StartsWith("Please confirm the purchase of this vehicle", Play.Label("buyLabel"));
 		Assert.EndsWith("Your current cash: 150000$\nItem cost: 60000$", Play.Label("buyLabel"));
+		Play.Do("send buyPanel/CancelButton OnClick");
+		Assert.False(Play.Shown("buyPanel"));
+		Assert.Equal("150000", Play.Label("cashLabel"));
 
-		Play.Do("send MenuManager OnBuyOkClick");
+		Play.Do("send MenuManager OnBuyClick", "send buyPanel/OkButton OnClick");
 		Assert.Equal("90000", Play.Label("cashLabel"));
 		Assert.Equal("GO_button", Play.Sprite("nextButton"));
 		Assert.False(Play.Shown("buyPanel"));
@@ -266,13 +275,32 @@ public class MenuJobTests {
 	}
 
 	[Fact]
+	public void Job14_ARaceScoreIsSubmittedAndKeptWithTheEarlierOnes() {
+		Racing.NewDevice();
+		foreach (string[] kept in new[] { new[] { "playerName0", "Earlier" }, new[] { "trackName0", "docks" }, new[] { "trackTime0", "01:30.000" }, new[] { "countryCode0", "" } })
+			PlayerPrefs.SetString(kept[0], kept[1]);
+		Play.Start("set welcomePlayerName Racer");
+		Play.Do(Racing.Docks);
+		Play.Do("drive 100 0 1", "enter StartPoint", "drive 80 30 2", "drive 80 -30 2", "drive 80 0 2");
+		Play.Do(Racing.Lap);
+		Play.Do(Racing.Lap);
+		Play.Do("wait 8", "send StatsMainMenuButton OnClick", "wait 1");
+
+		Play.Restart("send MenuManager ShowAndRenderLeaderboard");
+		Assert.Equal("Racer", Play.Label("Grid/referenceEntry1/labelUsername"));
+		Play.Do("set LeaderboardPanel/leaderboardLocalChk true");
+		Assert.Equal("Racer", Play.Label("Grid/referenceEntry1/labelUsername"));
+		Assert.Equal("Earlier", Play.Label("Grid/referenceEntry2/labelUsername"));
+	}
+
+	[Fact]
 	public void Job15_ShopLinksAndDialogs() {
 		Play.NewDevice();
-		Play.Start("send MenuManager ShowInAppPurchasePanel", "send MenuManager OnBuy500000CoinsClick");
+		Play.Start("send MenuManager ShowInAppPurchasePanel", "send Buy500000CoinsButton OnClick");
 		Assert.Equal("\n\nPlease wait...", Play.Label("lockedPanel/Label"));
 		Assert.False(Play.Shown("lockedPanel"));
 		Assert.Equal("150000", Play.Label("cashLabel"));
-		Play.Do("send MenuManager OnRestorePurchases");
+		Play.Do("send RestoreButton OnClick");
 		Assert.Equal("\n\nRestoring purchases Failed. Please Try Again Later.", Play.Label("lockedPanel/Label"));
 
 		Play.Do("send MenuManager OnFacebookClick", "wait 2.5", "send MenuManager OnFacebookClick", "wait 2.5");
@@ -282,7 +310,9 @@ public class MenuJobTests {
 
 		Play.Do(Race, Escape);
 		Assert.True(Play.Shown("InitialMenu"));
-		Play.Do("send MenuManager ExitApplication");
+		Play.Do(Escape);
+		Assert.True(Play.Shown("exitPanel"));
+		Play.Do("send exitPanel/OkButton OnClick");
 		Assert.True(Application.quitRequested);
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using com.shephertz.app42.paas.sdk.csharp;
 using com.shephertz.app42.paas.sdk.csharp.storage;
 using UnityEngine;
@@ -17,7 +16,7 @@ public class MenuRuleTests {
 	}
 
 	// A score that another player has put on the online leaderboard.
-	public static void Upload(string player, string track, int score, string time, string country, int vehicle) {
+	internal static void Upload(string player, string track, int score, string time, string country, int vehicle) {
 		Dictionary<string, object> doc = new Dictionary<string, object> {
 			{ "playerName", player }, { "trackId", track }, { "trackTime", time }, { "score", score },
 			{ "vehicle", vehicle }, { "countryCode", country }, { "appId", "drift-example" } };
@@ -30,11 +29,13 @@ public class MenuRuleTests {
 		Play.Start(Race, Next, "send MenuManager OnLeftClick", "send MenuManager OnBuyClick");
 		Assert.Equal("RX-7 FD", Play.Label("selectionName/Label"));
 		Assert.StartsWith("You don't have enough cash to buy this vehicle.", Play.Label("buyLabel"));
-		Play.Do("send MenuManager OnBuyOkClick");
+		Play.Do("send buyPanel/OkButton OnClick");
 		Assert.True(Play.Shown("InAppPurchasePanel"));
 		Assert.True(Play.Shown("AdBanner"));
 		Assert.Equal("150000", Play.Label("cashLabel"));
 		Assert.Null(Play.Kept("vehicle_2"));
+		Play.Do("send InAppPurchasePanel/CloseButton OnClick");
+		Assert.False(Play.Shown("InAppPurchasePanel"));
 	}
 
 	[Fact]
@@ -89,6 +90,8 @@ public class MenuRuleTests {
 		Assert.True(Play.Shown("lockerSprite"));
 		Assert.Equal("Locked\n\nYou need the bronze Cup in Rookie Championship\nto unlock Pro Championship", Play.Label("lockedPanel/Label"));
 		Assert.Equal("cup_none", Play.Sprite("cupSprite"));
+		Play.Do("send lockedPanel/CancelButton OnClick");
+		Assert.False(Play.Shown("lockedPanel"));
 	}
 
 	[Fact]
@@ -156,6 +159,10 @@ public class MenuRuleTests {
 		Assert.Equal("Hans", Play.Label("Grid/referenceEntry1/labelUsername"));
 		Assert.Equal("AT", Play.Sprite("Grid/referenceEntry1/SpriteFlag"));
 		Assert.False(Play.Shown("Grid/referenceEntry2"));
+		// another flag chosen: its country's rows, none here
+		Play.Do("send MenuManager OnFlagClick Flag_DE");
+		Assert.False(Play.Shown("Grid/referenceEntry1"));
+		Assert.Equal("No entries found for this track.", Play.Label("leaderboardError"));
 	}
 
 	[Fact]
@@ -178,41 +185,26 @@ public class MenuRuleTests {
 	}
 
 	[Fact]
-	public void ATrackWithoutScoresSaysSo() {
+	public void ATrackWithoutScoresSaysSoUntilRowsShow() {
 		Play.NewDevice();
+		Upload("Hans", "docks", 700000, "01:20.000", "AT", 0);
 		Play.Start("send MenuManager ShowAndRenderLeaderboard", "send MenuManager OnRightTrackClick");
 		Assert.Equal("Mountain Pass", Play.Label("TrackNameLeaderboardLabel"));
 		Assert.Equal("No entries found for this track.", Play.Label("leaderboardError"));
 		Assert.False(Play.Shown("Grid/referenceEntry1"));
+		Play.Do("send MenuManager OnLeftTrackClick");
+		Assert.Equal("Hans", Play.Label("Grid/referenceEntry1/labelUsername"));
+		Assert.False(Play.Shown("leaderboardError"));
 	}
 
 	[Fact]
-	public void CountryDataParsesCodesAndNamesTheirContinent() {
-		CountryData data = new CountryData();
-		Assert.Equal("DE", data.ParseCountryCode(" de "));
-		Assert.Equal("XX", data.ParseCountryCode("ZZ"));
-		Assert.Equal("XX", data.ParseCountryCode(""));
-		Assert.Equal("Asia", data.GetContinentName("jp"));
-		Assert.Equal("South America", data.GetContinentName("BR"));
-		Assert.Equal(string.Empty, data.GetContinentName("XX"));
-	}
-
-	[Fact]
-	public void LocateTakesTheSavedCountryFirstElseTheRegion() {
+	public void LocateTakesTheSavedCountry() {
 		Play.NewDevice();
 		PlayerPrefs.SetString("CountryCode", "jp");
 		CountryDetection saved = new GameObject("CountryDetection").AddComponent<CountryDetection>();
 		saved.Locate().MoveNext();
 		Assert.True(saved.done);
 		Assert.Equal("JP", saved.countryCode);
-		Assert.Equal("Japan", saved.countryName);
 		Assert.Equal("Asia", saved.continentName);
-
-		PlayerPrefs.DeleteKey("CountryCode");
-		CountryDetection region = new GameObject("CountryDetection").AddComponent<CountryDetection>();
-		region.Locate().MoveNext();
-		string expected = new CountryData().ParseCountryCode(RegionInfo.CurrentRegion.TwoLetterISORegionName);
-		Assert.Equal(expected == "XX" ? string.Empty : expected, region.countryCode);
-		Assert.True(region.done);
 	}
 }

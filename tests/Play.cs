@@ -18,6 +18,7 @@ public static class Play {
 		Directory.CreateDirectory(dir);
 		Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", Path.Combine(dir, "prefs.json"));
 		Environment.SetEnvironmentVariable("CLOUDSAVE_PATH", Path.Combine(dir, "cloud.json"));
+		Environment.SetEnvironmentVariable("APP42_PATH", Path.Combine(dir, "app42.json"));
 		Quit();
 	}
 

@@ -36,7 +36,8 @@ public class RaceJobTests {
 	[Fact]
 	public void Job16_TheRaceCountsDownCountsLapsAndKeepsTheResult() {
 		Racing.NewDevice();
-		Play.Start(Race, Right, Next, Next, "wait 2.5");
+		Play.Start();	// a first start that only shows the menu
+		Play.Restart(Race, Right, Next, Next, "wait 2.5");
 		Assert.Equal(3, Application.loadedLevel);
 		Assert.Equal("3", Play.Label("counter"));
 		Play.Do("wait 1");
@@ -62,6 +63,7 @@ public class RaceJobTests {
 		int total = Racing.Number("RaceStatsPanel/totalPoints"), cash = Racing.Number("RaceStatsPanel/cashEarned");
 		Assert.True(total > 0);
 		Assert.Equal(total / 200, cash);
+		Assert.EndsWith("(OK!)", Play.Label("RaceStatsPanel/raceTime"));
 		Assert.Equal(total.ToString(), Play.Label("bestScoreLabel"));
 		Assert.Equal((150000 + cash) + "$", Play.Label("RaceStatsPanel/cashTotal"));
 
@@ -80,6 +82,7 @@ public class RaceJobTests {
 		PointsManager points = Racing.On<PointsManager>();
 		Play.Do("drive 100 0 1", "enter StartPoint", "drive 80 20 1.5", "drive 80 -20 1.5");
 		Assert.Matches("^\nDrift Combo x[0-9]+\n[0-9]+$", Play.Label("partialPointsLabel"));
+		Assert.Equal("drift angle: 20", Play.Label("driftAngleLabel"));
 		Play.Do("drive 80 0 1");
 		int banked = points.totalPoints;
 		Assert.True(banked > 0);
@@ -158,6 +161,11 @@ public class RaceJobTests {
 		Play.Do("wait 1");
 		Assert.NotEqual(before, Racing.Car.transform.position);
 		Assert.True(Racing.Recorded(replay.playbackSnapShot, Racing.Car.transform.position));
+		Assert.True(Play.Shown("ReplayPauseButton"));
+		Play.Do("send ReplayPauseButton OnClick");
+		before = Racing.Car.transform.position;
+		Play.Do("wait 1");
+		Assert.Equal(before, Racing.Car.transform.position);
 
 		Play.Do("key Escape", "send StatsRestartButton OnClick", "wait 6.5", "drive 100 0 1");
 		Assert.False(Play.Shown("Ghost"));

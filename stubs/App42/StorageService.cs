@@ -1,7 +1,8 @@
-// Stand-in for App42's StorageService: the JSON document store, in memory and shared by the whole process.
+// Stand-in for App42's StorageService: the JSON document store, kept in a file as the server keeps it (APP42_PATH, else app42.json).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 using UnityEngine;
@@ -38,18 +39,30 @@ namespace com.shephertz.app42.paas.sdk.csharp.storage {
 	}
 
 	public class StorageService {
-		private static readonly Dictionary<string, List<Storage.JSONDocument>> collections = new Dictionary<string, List<Storage.JSONDocument>>();
+		private static string FilePath {
+			get { return Environment.GetEnvironmentVariable("APP42_PATH") ?? "app42.json"; }
+		}
+
+		// Each collection's documents, as [json, createdAt].
+		private static Dictionary<string, List<string[]>> ReadFile() {
+			if (!File.Exists(FilePath)) return new Dictionary<string, List<string[]>>();
+			return JsonSerializer.Deserialize<Dictionary<string, List<string[]>>>(File.ReadAllText(FilePath));
+		}
 
 		private static List<Storage.JSONDocument> Collection(string dbName, string collectionName) {
-			string name = dbName + "/" + collectionName;
-			if (!collections.ContainsKey(name)) collections[name] = new List<Storage.JSONDocument>();
-			return collections[name];
+			List<string[]> docs;
+			if (!ReadFile().TryGetValue(dbName + "/" + collectionName, out docs)) return new List<Storage.JSONDocument>();
+			return docs.Select(d => new Storage.JSONDocument(d[0], d[1])).ToList();
 		}
 
 		public void InsertJSONDocument(string dbName, string collectionName, Dictionary<string, object> json, App42CallBack callBack) {
 			string createdAt = DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", CultureInfo.InvariantCulture);
 			Storage.JSONDocument doc = new Storage.JSONDocument(JsonSerializer.Serialize(json), createdAt);
-			Collection(dbName, collectionName).Add(doc);
+			Dictionary<string, List<string[]>> collections = ReadFile();
+			string name = dbName + "/" + collectionName;
+			if (!collections.ContainsKey(name)) collections[name] = new List<string[]>();
+			collections[name].Add(new string[] { doc.GetJsonDoc(), createdAt });
+			File.WriteAllText(FilePath, JsonSerializer.Serialize(collections));
 			if (App42Log.debug) Debug.Log("App42 insert " + dbName + "/" + collectionName + ": " + doc.GetJsonDoc());
 			callBack.OnSuccess(new Storage(new List<Storage.JSONDocument> { doc }));
 		}

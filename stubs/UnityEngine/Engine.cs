@@ -144,7 +144,7 @@ namespace UnityEngine {
 			if (m == null) return;
 			try {
 				object r = m.Invoke(mb, null);
-				if (r is IEnumerator e) StartCoroutine(mb, e, method);
+				if (r is IEnumerator e) StartCoroutine(mb, e);
 			} catch (Exception e) { Report(e); }
 		}
 
@@ -171,7 +171,7 @@ namespace UnityEngine {
 			}
 			try {
 				object r = m.Invoke(mb, args);
-				if (r is IEnumerator e) StartCoroutine(mb, e, name);
+				if (r is IEnumerator e) StartCoroutine(mb, e);
 			} catch (Exception e) { Report(e); }
 			return true;
 		}
@@ -220,8 +220,8 @@ namespace UnityEngine {
 		}
 
 		// --- coroutines ---
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name) {
-			Coroutine co = new Coroutine { owner = owner, methodName = name, root = routine, lastFrame = Time.frameCount };
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
+			Coroutine co = new Coroutine { owner = owner, lastFrame = Time.frameCount };
 			co.routines.Push(routine);
 			if (!owner.go.activeInHierarchy || owner.destroyed) {
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
@@ -313,9 +313,7 @@ namespace UnityEngine {
 		public static void LogError(object message, Object context) { Log(message); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
 		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
 	}
 }

@@ -56,7 +56,6 @@ namespace UnityEngine {
 			return null;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component[] GetComponents(Type type) { return ToArray<Component>(Collect(type, false, false)); }
 		public T[] GetComponents<T>() { return ToArray<T>(Collect(typeof(T), false, false)); }
 
 		public Component GetComponentInChildren(Type type) {
@@ -138,7 +137,6 @@ namespace UnityEngine {
 
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component[] GetComponents(Type type) { return go.GetComponents(type); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public Component GetComponentInChildren(Type type) { return go.GetComponentInChildren(type); }
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }

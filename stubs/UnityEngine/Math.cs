@@ -213,7 +213,6 @@ namespace UnityEngine {
 			return Normalize(q);
 		}
 		public void SetLookRotation(Vector3 view) { this = LookRotation(view); }
-		public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
 		public static float Angle(Quaternion a, Quaternion b) {
 			float d = Math.Min(Math.Abs(Dot(Normalize(a), Normalize(b))), 1f);
 			return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;

@@ -18,17 +18,12 @@ namespace UnityEngine {
 		}
 	}
 
-	public class PhysicMaterial : Object {
-		public float dynamicFriction = 0.6f, staticFriction = 0.6f, bounciness;
-		public PhysicMaterial() { }
-		public PhysicMaterial(string name) { this.name = name; }
-	}
+	public class PhysicMaterial : Object { }
 
 	public class Collider : Component {
 		public bool enabled = true;
 		public bool isTrigger;
 		public PhysicMaterial sharedMaterial;
-		public PhysicMaterial material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 		protected virtual Vector3 LocalSize { get { return Vector3.one; } }
 		protected virtual Vector3 LocalCenter { get { return Vector3.zero; } }
 		// The world axis-aligned box around the collider's transformed local box.
@@ -77,9 +72,6 @@ namespace UnityEngine {
 
 	public static class Physics {
 		public const int DefaultRaycastLayers = ~4;
-		public static bool Raycast(Vector3 origin, Vector3 direction) {
-			return Raycast(origin, direction, out RaycastHit hit, float.PositiveInfinity, DefaultRaycastLayers);
-		}
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) {
 			return Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
 		}

@@ -37,7 +37,6 @@ namespace UnityEngine {
 		public TextAsset(byte[] data) { this.data = data; }
 		public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
 		public string text { get { return Encoding.UTF8.GetString(data); } }
-		public byte[] bytes { get { return data; } }
 		public override string ToString() { return text; }
 	}
 }

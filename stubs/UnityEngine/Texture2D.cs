@@ -24,10 +24,6 @@ namespace UnityEngine {
 		public override int width { get { return w; } set { } }
 		public override int height { get { return h; } set { } }
 
-		public Color GetPixel(int x, int y) {
-			x = Math.Clamp(x, 0, w - 1); y = Math.Clamp(y, 0, h - 1);
-			return pixels[y * w + x];
-		}
 		public void SetPixel(int x, int y, Color color) {
 			if (x >= 0 && x < w && y >= 0 && y < h) pixels[y * w + x] = color;
 		}

@@ -16,7 +16,6 @@ namespace UnityEngine {
 		internal Transform() { }
 
 		public Transform parent { get { return parentT; } set { SetParent(value, true); } }
-		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays) {
 			if (p == this) return;
 			Vector3 pos = position, scale = lossyScale;
@@ -35,8 +34,6 @@ namespace UnityEngine {
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
 		public Transform root { get { Transform r = this; while (r.parentT != null) r = r.parentT; return r; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 		public Transform Find(string path) {
 			Transform t = this;
@@ -60,7 +57,7 @@ namespace UnityEngine {
 		public Vector3 lossyScale { get { return parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale); } }
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 
@@ -74,18 +71,10 @@ namespace UnityEngine {
 			return new Vector3(Div(local.x, localScale.x), Div(local.y, localScale.y), Div(local.z, localScale.z));
 		}
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-		public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
 		public void Translate(Vector3 v) { Translate(v, Space.Self); }
 		public void Translate(Vector3 v, Space space) { position += space == Space.Self ? TransformDirection(v) : v; }
 		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-		public void Rotate(Vector3 eulers, Space space) {
-			Quaternion q = Quaternion.Euler(eulers);
-			if (space == Space.Self) localRotation = localRotation * q;
-			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
 		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
 			Quaternion q = Quaternion.AngleAxis(angle, axis);
 			position = point + q * (position - point);

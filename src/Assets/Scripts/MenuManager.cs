@@ -680,6 +680,7 @@ public partial class MenuManager : MonoBehaviour
 
   public void SaveLocalLeaderboard()
   {
+    if (playerLocalScores.Count == 0) LoadLocalLeaderboard();
     saving = true;
     PlayerLocalScore playerLocalScore = new PlayerLocalScore();
     playerLocalScore.playerName = persistentData.playerName;

@@ -102,6 +102,7 @@ public class UIManager : MonoBehaviour {
 			pointsManager.totalPointsLabel.text = string.Empty;
 			pointsManager.partialPointsLabel = partialPointsLabel;
 			pointsManager.partialPointsLabel.text = string.Empty;
+			pointsManager.driftAngleLabel = driftAngleLabel;
 
             mobileCarController = (MobileCarController)cardynamics.carController;
             EventDelegate.Add(throttleSlider.onChange, mobileCarController.NGUIThrottleSlider);

@@ -7,8 +7,8 @@ public static class CloudVariables {
 	private static readonly CloudString s_countryCode = new CloudString("countryCode", PersistenceType.Latest, "");
 	private static readonly CloudString s_tracksUnlocked = new CloudString("tracksUnlocked", PersistenceType.Latest, "");
 	private static readonly CloudInt s_totalPoints = new CloudInt("totalPoints", PersistenceType.Latest, 0);
-	private static readonly CloudInt s_cash = new CloudInt("cash", PersistenceType.Latest, 0);
-	private static readonly CloudInt s_indexCInternal = new CloudInt("indexCInternal", PersistenceType.Latest, 0);
+	private static readonly CloudInt s_cash = new CloudInt("cash", PersistenceType.Latest, 150000);
+	private static readonly CloudInt s_indexCInternal = new CloudInt("indexCInternal", PersistenceType.Latest, -1);
 	private static readonly CloudInt s_selectedVehicle = new CloudInt("selectedVehicle", PersistenceType.Latest, 0);
 	private static readonly CloudInt s_selectedTrack = new CloudInt("selectedTrack", PersistenceType.Latest, 0);
 	private static readonly CloudInt s_selectedChampionship = new CloudInt("selectedChampionship", PersistenceType.Latest, 0);

@@ -1,6 +1,3 @@
-using System;
-using System.Globalization;
-
 // ISO-2 country codes, which are also the flag sprite names, and the continent of each.
 public class CountryData {
 
@@ -27,13 +24,5 @@ public class CountryData {
 			}
 		}
 		return string.Empty;
-	}
-
-	public string GetCountryName(string code) {
-		try {
-			return new RegionInfo(ParseCountryCode(code)).EnglishName;
-		} catch (ArgumentException) {
-			return string.Empty;
-		}
 	}
 }

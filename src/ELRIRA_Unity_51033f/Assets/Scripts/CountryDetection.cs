@@ -32,7 +32,6 @@ public class CountryDetection : MonoBehaviour {
 		if (countryCode == "XX") {
 			countryCode = string.Empty;
 		}
-		countryName = countryData.GetCountryName(countryCode);
 		continentName = countryData.GetContinentName(countryCode);
 		done = true;
 		yield break;

@@ -1,3 +1,4 @@
-public enum SectionType {
+public enum SectionType
+{
 	tireTuningSection = 4
 }

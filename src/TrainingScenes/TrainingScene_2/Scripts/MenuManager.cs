@@ -12,12 +12,12 @@ using UnityEngine.Events;
 public enum MenuMode
 {
 	intro, idle, select, buy,
-	mainMenu, bottomMenu, carSelection, trackSelection, careerSelection, tuningSelection, customizationSelection,
+	mainMenu, carSelection, trackSelection, careerSelection, tuningSelection, customizationSelection,
 	performanceSelection, handlingSelection, transmissionSelection, bodyColorSelection, vinylSelection,
 	rimSelection, rimColorSelection, tireSelection, engineSelection, turboSelection, turboPurchase,
 	firmwareSelection, airIntakeSelection, exhaustSelection, weightRedSelection, suspHeightSelection,
 	shiftTimeSelection, camberSelection, steeringAngleSelection, weightDistrSelection,
-	gearRatiosSelection, tireTypeSelection
+	gearRatiosSelection, tireTypeSelection, bottomMenu = intro
 }
 
 public partial class MenuManager : MonoBehaviour
@@ -886,6 +886,7 @@ public partial class MenuManager : MonoBehaviour
 		
 		if(LeaderboardPanel.activeInHierarchy && leaderboardOnlineCountryChk.value)
 		{
+			HideLeaderboardClones();
 			LoadOnlineLeaderboard(persistentData.countryDetection.countryCode);
 		}
 		
@@ -939,6 +940,7 @@ public partial class MenuManager : MonoBehaviour
 	private void HideLeaderboardClones()
 	{
 		leaderboardScrollView.ResetPosition();
+		leaderboardError.SetActive(false);
 		if(leaderboardClones != null)
 		{
 			for(i = 0; i < leaderboardClones.Length; i++)
