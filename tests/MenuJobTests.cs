@@ -279,12 +279,12 @@ public class MenuJobTests {
 		Racing.NewDevice();
 		foreach (string[] kept in new[] { new[] { "playerName0", "Earlier" }, new[] { "trackName0", "docks" }, new[] { "trackTime0", "01:30.000" }, new[] { "countryCode0", "" } })
 			PlayerPrefs.SetString(kept[0], kept[1]);
-		Play.Start("set welcomePlayerName Racer");
-		Play.Do(Racing.Docks);
+		Play.Start("set welcomePlayerName Racer", "send MenuManager OnCareerClick", Next, Next, "wait 5.5");	// a career race: no leaderboard on the way back
 		Play.Do("drive 100 0 1", "enter StartPoint", "drive 80 30 2", "drive 80 -30 2", "drive 80 0 2");
 		Play.Do(Racing.Lap);
 		Play.Do(Racing.Lap);
-		Play.Do("wait 8", "send StatsMainMenuButton OnClick", "wait 1");
+		Play.Do("wait 8", "send StatsMainMenuButton OnClick", "wait 1", Next);
+		Assert.Equal("Silvia S15", Play.Label("selectionName/Label"));
 
 		Play.Restart("send MenuManager ShowAndRenderLeaderboard");
 		Assert.Equal("Racer", Play.Label("Grid/referenceEntry1/labelUsername"));

@@ -622,25 +622,7 @@ public partial class MenuManager : MonoBehaviour
     loading = true;
     if (playerLocalScores.Count == 0)
     {
-      Debug.Log("playerLocalScores.Count=0");
-      for (i = 0; ; i++)
-      {
-        string playerName = PlayerPrefs.GetString("playerName" + i, string.Empty);
-        if (playerName == string.Empty)
-        {
-          break;
-        }
-        PlayerLocalScore playerLocalScore = new PlayerLocalScore();
-        playerLocalScore.playerName = PlayerPrefs.GetString("playerName" + i);
-        playerLocalScore.trackName = PlayerPrefs.GetString("trackName" + i);
-        playerLocalScore.trackTime = PlayerPrefs.GetString("trackTime" + i);
-        playerLocalScore.trackPoints = PlayerPrefs.GetInt("trackPoints" + i);
-        playerLocalScore.selectedVehicle = PlayerPrefs.GetInt("selectedVehicle" + i);
-        playerLocalScore.countryCode = PlayerPrefs.GetString("countryCode" + i);
-        playerLocalScore.createTime = PlayerPrefs.GetString("createTime" + i);
-
-        playerLocalScores.Add(playerLocalScore);
-      }
+      ReadLocalLeaderboard();
     }
     else
     {
@@ -678,9 +660,32 @@ public partial class MenuManager : MonoBehaviour
     loading = false;
   }
 
+  private void ReadLocalLeaderboard()
+  {
+    Debug.Log("playerLocalScores.Count=0");
+    for (i = 0; ; i++)
+    {
+      string playerName = PlayerPrefs.GetString("playerName" + i, string.Empty);
+      if (playerName == string.Empty)
+      {
+        break;
+      }
+      PlayerLocalScore playerLocalScore = new PlayerLocalScore();
+      playerLocalScore.playerName = PlayerPrefs.GetString("playerName" + i);
+      playerLocalScore.trackName = PlayerPrefs.GetString("trackName" + i);
+      playerLocalScore.trackTime = PlayerPrefs.GetString("trackTime" + i);
+      playerLocalScore.trackPoints = PlayerPrefs.GetInt("trackPoints" + i);
+      playerLocalScore.selectedVehicle = PlayerPrefs.GetInt("selectedVehicle" + i);
+      playerLocalScore.countryCode = PlayerPrefs.GetString("countryCode" + i);
+      playerLocalScore.createTime = PlayerPrefs.GetString("createTime" + i);
+
+      playerLocalScores.Add(playerLocalScore);
+    }
+  }
+
   public void SaveLocalLeaderboard()
   {
-    if (playerLocalScores.Count == 0) LoadLocalLeaderboard();
+    if (playerLocalScores.Count == 0) ReadLocalLeaderboard();
     saving = true;
     PlayerLocalScore playerLocalScore = new PlayerLocalScore();
     playerLocalScore.playerName = persistentData.playerName;
