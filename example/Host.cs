@@ -46,7 +46,13 @@ public static class Host {
 				case "enter": result = RaceActions.Enter(w[1]); break;
 				case "collide": result = RaceActions.Collide(w[1]); break;
 				case "tap": result = RaceActions.Tap(Number(w[1]), Number(w[2])); break;
-				case "drag": result = RaceActions.Drag(w[1], Number(w[2]), Number(w[3])); break;
+				case "drag": result = RaceActions.Drag(w[1], Number(w[2]), Number(w[3]), w.Length > 4 ? (int)Number(w[4]) : 0); break;
+				case "scroll":
+					Input.SetAxis("Mouse ScrollWheel", Number(w[1]));
+					Run(1);
+					Input.SetAxis("Mouse ScrollWheel", 0f);
+					result = "scrolled " + w[1];
+					break;
 				default: return "unknown action: " + w[0];
 			}
 			Run(3);

@@ -113,11 +113,14 @@ public static class RaceActions {
 		return "tap at " + x + ", " + y;
 	}
 
-	// A drag on that object by (dx, dy): NGUI's OnDrag to it, with the mouse held and moving for one frame.
-	public static string Drag(string objectName, float dx, float dy) {
+	// A drag on that object by (dx, dy) with that mouse button: held for two frames, moving between them, with NGUI's OnDrag in the second.
+	public static string Drag(string objectName, float dx, float dy, int button) {
 		GameObject g = Host.Find(objectName);
 		if (g == null) return "no such object: " + objectName;
-		Input.SetMouseButton(0);
+		Input.SetMouseButton(button);
+		Host.Run(1);
+		Input.SetMouseButton(button);
+		Input.mousePosition += new Vector3(dx, dy, 0f);
 		Input.SetAxis("Mouse X", dx);
 		Input.SetAxis("Mouse Y", dy);
 		g.SendMessage("OnDrag", new Vector2(dx, dy), SendMessageOptions.DontRequireReceiver);

@@ -277,6 +277,9 @@ public class RaceJobTests {
 		Assert.Equal(1, PlayerPrefsObscured.GetInt("activeCameraIndex", 0));
 		Play.Do("key C");	// the replay camera is passed over
 		Assert.Equal(3, cameras.activeCameraIndex);
+		float turn = cameras.x;
+		Play.Do("drag MainCamera 200 0 1");	// the free orbit turns with the right button
+		Assert.NotEqual(turn, cameras.x);
 		Play.Do("key C", "key C");
 		Assert.Equal(1, cameras.activeCameraIndex);
 
@@ -298,6 +301,16 @@ public class RaceJobTests {
 		float pitch = garage.cameraLocations[garage.activeLocation].pitch;
 		Play.Do("send MainCamera OnRotatePress", "drag MainCamera 0 3");
 		Assert.NotEqual(pitch, garage.cameraLocations[garage.activeLocation].pitch);
+		float distance = garage.cameraLocations[garage.activeLocation].distance;
+		Play.Do("scroll 1");
+		Assert.NotEqual(distance, garage.cameraLocations[garage.activeLocation].distance);
+
+		// the training ground's overview camera turns with a drag
+		Play.Do("key Escape", "send MenuManager OnLeftClick", Next, Next, "wait 5.5");
+		OrbitCamera_old overview = Play.Object("TrackOverviewCamera").GetComponent<OrbitCamera_old>();
+		float azimuth = overview.azimuthAngle;
+		Play.Do("drag TrackOverviewCamera 200 0");
+		Assert.NotEqual(azimuth, overview.azimuthAngle);
 	}
 
 	[Fact]
