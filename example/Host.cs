@@ -82,7 +82,7 @@ public static class Host {
 		UIToggle toggle = g.GetComponent<UIToggle>();
 		UIProgressBar slider = g.GetComponent<UIProgressBar>();
 		UILabel label = g.GetComponent<UILabel>();
-		string value = action.Substring(action.IndexOf(w[1]) + w[1].Length).Trim();
+		string value = action.Substring(action.IndexOf(w[1], action.IndexOf(w[0]) + w[0].Length) + w[1].Length).Trim();
 		if (toggle != null) toggle.value = bool.Parse(value);
 		else if (slider != null) slider.value = Number(value);
 		else if (label != null) {

@@ -17,7 +17,7 @@ public static class RaceActions {
 		motion.localVelocity = Quaternion.Euler(0f, angleDeg, 0f) * Vector3.forward * (kmh / 3.6f);
 		motion.driving = true;
 		car.GetComponent<Rigidbody>().velocity = car.transform.rotation * motion.localVelocity;
-		Host.Run(Mathf.Max(Mathf.RoundToInt(seconds / Host.FrameTime) - 3, 0));
+		Host.Run(Mathf.Max(Mathf.RoundToInt(seconds / Host.FrameTime), 0));
 		motion.driving = false;
 		Vector3 p = car.transform.position;
 		return "drove " + kmh + " km/h at " + angleDeg + "° for " + seconds + " s: car at (" + Mathf.Round(p.x) + ", " + Mathf.Round(p.z) + "), heading " + Mathf.Round(car.transform.eulerAngles.y) + "°";

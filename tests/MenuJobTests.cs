@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text.RegularExpressions;
 using Trollpants.CloudOnce;
+using Trollpants.CloudOnce.CloudPrefs;
 using UnityEngine;
 using Xunit;
 
@@ -53,6 +54,12 @@ public class MenuJobTests {
 		Assert.True(Play.Object("cloudButton").GetComponent<UIButton>().isEnabled);
 		Play.Do("set welcomePlayerName Cloud Rider", "send MenuManager OnCloudSaveClick");
 		Assert.Contains("Cloud Save Process Completed Successfully.", Play.Label("lockedPanel/Label"));
+		// the first car as an earlier version saved it, with one track
+		CloudString car = new CloudString("Vehicle0", PersistenceType.Latest);
+		Vehicle older = Vehicle.Deserialize(car.Value);
+		older.tracksBestResult = older.tracksBestResult.Take(1).ToArray();
+		car.Value = Vehicle.Serialize(older);
+		Cloud.Provider.Storage.Save();
 
 		Play.NewPhone();
 		Play.Start();

@@ -47,6 +47,9 @@ public class RaceJobTests {
 		Play.Do("wait 1");
 		Assert.Equal("GO!", Play.Label("counter"));
 		Assert.Equal("1/2", Play.Label("lapCounter"));
+		float start = Racing.Car.transform.position.z;
+		string drove = Play.Do("drive 100 0 0.1");	// 2.8 m
+		Assert.InRange(int.Parse(Regex.Match(drove, "car at \\(-?[0-9]+, (-?[0-9]+)\\)").Groups[1].Value) - start, 2f, 4f);
 
 		// mistakes: the end line before the checkpoints, then the first checkpoint driven the wrong way
 		Play.Do("drive 100 0 1", "enter StartPoint", "enter EndPoint", "drive 50 180 2", "enter CheckPoint1");

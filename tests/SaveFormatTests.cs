@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Xunit;
 
 // Job 24: what the save formats write reads back equal; XML tags and attributes parsed.
@@ -83,6 +84,34 @@ public class SaveFormatTests {
 		Assert.Equal("2", tags[0]["version"]);
 		Assert.Equal("hatch", tags[1]["car"]);
 		Assert.Equal("2", tags[2]["id"]);
+
+		// a body closed by its own end tag, and two spaces between attributes
+		tags = new XMLParser().ParseString("<system name=\"garage\"><body id=\"1\"  car=\"hatch\"></body><body id=\"2\" car=\"coupe\" /></system>");
+
+		Assert.Equal(3, tags.Length);
+		Assert.Equal("hatch", tags[1]["car"]);
+		Assert.Equal("coupe", tags[2]["car"]);
+	}
+
+	[Fact]
+	public void SnapShotJsonReadsBackOnAPhoneOfAnotherLocale() {
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		try {
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			snapShot sent = new snapShot { steer = 0.25f, gear = 3 };
+			sent.pos(new UnityEngine.Vector3(1.5f, -2.75f, 100.125f));
+			string json = sent.SerializedJSON().toJson();
+
+			CultureInfo.CurrentCulture = new CultureInfo("en-US");
+			snapShot received = new snapShot();
+			received.DeserializedJSON(json);
+
+			Assert.Equal(new UnityEngine.Vector3(1.5f, -2.75f, 100.125f), received.pos());
+			Assert.Equal(0.25f, received.steer);
+			Assert.Equal(3, received.gear);
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]

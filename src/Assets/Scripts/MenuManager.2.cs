@@ -206,7 +206,7 @@ public partial class MenuManager : MonoBehaviour {
     void OnChangeVinylClick(bool setOldIndex = true) {
         UpdateVinylStatus(indexVinyl, true);
 
-        selectionName.SetActive(false);
+        selectionName.SetActive(true);
         selectionNameLabel.text = persistentData.vehicles[indexC].vinyls[indexVinyl].name;
         if (!isItemOwned) {
             isVilynSelected = false;
@@ -410,7 +410,7 @@ public partial class MenuManager : MonoBehaviour {
     void OnChangeTiresClick(bool setOldIndex = true) {
         UpdateTiresStatus(indexTire, true);
 
-        selectionName.SetActive(false);
+        selectionName.SetActive(true);
         selectionNameLabel.text = persistentData.tires[indexTire].name;
         if (!isItemOwned) {
             cost = persistentData.tires[indexTire].cost;

@@ -786,6 +786,7 @@ public partial class MenuManager : MonoBehaviour
     catch (App42Exception ex)
     {
       Debug.LogError("SaveOnlineLeaderboard exception: " + ex.Message);
+      saving = false;
     }
   }
   private void RenderListLeaderboard(List<PlayerLocalScore> localScores)

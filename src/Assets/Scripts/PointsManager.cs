@@ -273,7 +273,9 @@ public class PointsManager : MonoBehaviour
                 comboUpdated = false;
 
                 driftTimeFactor = 1f;                                                       // ...otherwise turn off this functionality
-                totalPoints = totalPoints + (partialPoints * driftComboFactor);                         // ...add the partial points to the total points
+                if (calcPoints) {
+                    totalPoints = totalPoints + (partialPoints * driftComboFactor);                         // ...add the partial points to the total points
+                }
 				                        
                 if (totalPointsLabel != null && calcPoints) {
 					totalPointsLabel.text = totalPoints + " points";                                        // update the HUD with the new points

@@ -1186,6 +1186,7 @@ public class RaceManager : MonoBehaviour {
 		screenTexture.Apply();
 		
     	byte[] dataToSave = screenTexture.EncodeToPNG();
+		Destroy(screenTexture);
     	string imagePath = System.IO.Path.Combine(Application.persistentDataPath, System.DateTime.Now.ToString("yyyy-MM-dd-HHmmss") + ".png");
     	System.IO.File.WriteAllBytes(imagePath, dataToSave); // save as PNG image
 		
@@ -1220,7 +1221,7 @@ public class RaceManager : MonoBehaviour {
 		intentObject.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_SUBJECT"), subject);
 		
 		// set type
-		intentObject.Call<AndroidJavaObject>("setType", "image/jpeg");
+		intentObject.Call<AndroidJavaObject>("setType", "image/png");
 		
 		var unity = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		var currentActivity = unity.GetStatic<AndroidJavaObject>("currentActivity");

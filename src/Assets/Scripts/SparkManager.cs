@@ -8,7 +8,7 @@ public class SparkManager : MonoBehaviour {
     private bool leftSparklesOn;
     private bool rightSparklesOn;
 
-    private PhysicMaterial wallMaterial;
+    public PhysicMaterial wallMaterial;
 
     void Start () {
         

@@ -60,7 +60,7 @@ class XMLParser{
 
             string attributeString = aXMLString.Substring(startOfAttributes, length);
 
-            attributeString = attributeString.Trim();
+            attributeString = attributeString.TrimEnd('/').Trim();
 
             string[] attributesArray = attributeString.Split(" "[0]);
 
@@ -69,7 +69,7 @@ class XMLParser{
 
                 string currentAttribute = attributesArray[i].ToString();
 
-                if (currentAttribute != "/")
+                if (currentAttribute != "/" && currentAttribute != "")
                 {
 
                     // Get Name
@@ -104,11 +104,17 @@ class XMLParser{
     {
 
         int startIndex = aXMLString.IndexOf("<body ");
-        int endIndex = aXMLString.IndexOf("/>");
+        int endIndex = aXMLString.IndexOf(">");
+        int closeIndex = aXMLString.IndexOf("</body>");
+
+        if (endIndex > 0 && aXMLString[endIndex - 1] != '/' && closeIndex > endIndex)
+        {
+            endIndex = closeIndex + 6;
+        }
 
         if ((startIndex > -1) && (endIndex > startIndex))
         {
-            endIndex = endIndex + 2;
+            endIndex = endIndex + 1;
             aXMLString = aXMLString.Substring(endIndex);
         }
 

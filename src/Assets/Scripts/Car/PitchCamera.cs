@@ -203,7 +203,7 @@ public class PitchCamera : MonoBehaviour
 				curDist = Vector2.Distance(touchZero.position, touchOne.position);
 				
 				// If the fingers moved apart since the last frame, then zoom the camera in and vice versa
-				if (curDist > lastDist)
+				if (curDist > Vector2.Distance(touchZero.position - touchZero.deltaPosition, touchOne.position - touchOne.deltaPosition))
 					cameraLocations[activeLocation].distance 	-= Vector2.Distance(touchZero.deltaPosition, touchOne.deltaPosition) * pinchSpeed * 0.01f;
 				else
 					cameraLocations[activeLocation].distance 	+= Vector2.Distance(touchZero.deltaPosition, touchOne.deltaPosition) * pinchSpeed * 0.01f;

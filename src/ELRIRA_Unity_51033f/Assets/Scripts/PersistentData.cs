@@ -1005,7 +1005,7 @@ public class PersistentData : MonoBehaviour
 			if(cloudVehicles[i].Value!=string.Empty){
 				Vehicle temp=Vehicle.Deserialize(cloudVehicles[i].Value);
 				vehicles[i].customizations=temp.customizations;
-				for(int j=0; j<vehicles[i].tracksBestResult.Length; j++){
+				for(int j=0; j<vehicles[i].tracksBestResult.Length && j<temp.tracksBestResult.Length; j++){
 					vehicles[i].tracksBestResult[j]=temp.tracksBestResult[j];
 				}
 			}

@@ -548,6 +548,8 @@ public partial class MenuManager : MonoBehaviour {
 
 		if ( persistentData.facebook500 == false ) {
 			yield return new WaitForSeconds(2);
+			if ( persistentData.facebook500 )
+				yield break;
 
 			facebook500.gameObject.SetActive(false);
 			persistentData.cash += 500;

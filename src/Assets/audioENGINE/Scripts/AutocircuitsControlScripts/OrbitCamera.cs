@@ -88,7 +88,7 @@ public class OrbitCamera : MonoBehaviour {
 					Touch touchOne 	= Input.GetTouch(1);
 					
 					curDist = Vector2.Distance(touchZero.position, touchOne.position);
-					if( curDist > lastDist ){
+					if( curDist > Vector2.Distance(touchZero.position - touchZero.deltaPosition, touchOne.position - touchOne.deltaPosition) ){
 						distance -= Vector2.Distance(touchZero.deltaPosition, touchOne.deltaPosition) * pinchSpeed * 0.01f;
 					}else{
 						distance += Vector2.Distance(touchZero.deltaPosition, touchOne.deltaPosition) * pinchSpeed * 0.01f;

@@ -191,7 +191,7 @@ public class CarCameras : MonoBehaviour {
 			if (Input.touchCount > 1 && (Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(1).phase == TouchPhase.Moved)) { // Two finger pinch gives Camera.fov a pull/push action
 				 Touch tempTouch = Input.GetTouch(0), tempTouch1 = Input.GetTouch(1);
 				 curDist = Vector2.Distance(tempTouch.position, tempTouch1.position); //compare the difference of the previous distance between the two fingers with the new distance
-				 if (curDist > lastDist) { 
+				 if (curDist > Vector2.Distance(tempTouch.position - tempTouch.deltaPosition, tempTouch1.position - tempTouch1.deltaPosition)) { 
 					myActiveCamera.distance -= Vector2.Distance(tempTouch.deltaPosition, tempTouch1.deltaPosition) * pinchSpeed * 0.01f; //Check which action is needed: Zoom in or out.
 				 } else { 
 					myActiveCamera.distance += Vector2.Distance(tempTouch.deltaPosition, tempTouch1.deltaPosition) * pinchSpeed * 0.01f; 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Globalization;
 
 
 [System.Serializable]
@@ -83,30 +84,30 @@ public class snapShot{
 
         json.Clear();
 
-        json.Add("px", System.Convert.ToSingle(px).ToString());
-        json.Add("py", System.Convert.ToSingle(py).ToString());
-        json.Add("pz", System.Convert.ToSingle(pz).ToString());
+        json.Add("px", System.Convert.ToSingle(px).ToString(CultureInfo.InvariantCulture));
+        json.Add("py", System.Convert.ToSingle(py).ToString(CultureInfo.InvariantCulture));
+        json.Add("pz", System.Convert.ToSingle(pz).ToString(CultureInfo.InvariantCulture));
 
-        json.Add("qx", System.Convert.ToSingle(qx).ToString());
-        json.Add("qy", System.Convert.ToSingle(qy).ToString());
-        json.Add("qz", System.Convert.ToSingle(qz).ToString());
-        json.Add("qw", System.Convert.ToSingle(qw).ToString());
+        json.Add("qx", System.Convert.ToSingle(qx).ToString(CultureInfo.InvariantCulture));
+        json.Add("qy", System.Convert.ToSingle(qy).ToString(CultureInfo.InvariantCulture));
+        json.Add("qz", System.Convert.ToSingle(qz).ToString(CultureInfo.InvariantCulture));
+        json.Add("qw", System.Convert.ToSingle(qw).ToString(CultureInfo.InvariantCulture));
 
-        json.Add("vx", System.Convert.ToSingle(vx).ToString());
-        json.Add("vy", System.Convert.ToSingle(vy).ToString());
-        json.Add("vz", System.Convert.ToSingle(vz).ToString());
+        json.Add("vx", System.Convert.ToSingle(vx).ToString(CultureInfo.InvariantCulture));
+        json.Add("vy", System.Convert.ToSingle(vy).ToString(CultureInfo.InvariantCulture));
+        json.Add("vz", System.Convert.ToSingle(vz).ToString(CultureInfo.InvariantCulture));
 
-        json.Add("vax", System.Convert.ToSingle(vax).ToString());
-        json.Add("vay", System.Convert.ToSingle(vay).ToString());
-        json.Add("vaz", System.Convert.ToSingle(vaz).ToString());
+        json.Add("vax", System.Convert.ToSingle(vax).ToString(CultureInfo.InvariantCulture));
+        json.Add("vay", System.Convert.ToSingle(vay).ToString(CultureInfo.InvariantCulture));
+        json.Add("vaz", System.Convert.ToSingle(vaz).ToString(CultureInfo.InvariantCulture));
 
-        json.Add("motor_speed", System.Convert.ToSingle(motorSpeed).ToString());
-        json.Add("car_speed", System.Convert.ToSingle(carSpeed).ToString());
-        json.Add("slide_speed", System.Convert.ToSingle(slideSpeed).ToString());
-        json.Add("steer", System.Convert.ToSingle(steer).ToString());
+        json.Add("motor_speed", System.Convert.ToSingle(motorSpeed).ToString(CultureInfo.InvariantCulture));
+        json.Add("car_speed", System.Convert.ToSingle(carSpeed).ToString(CultureInfo.InvariantCulture));
+        json.Add("slide_speed", System.Convert.ToSingle(slideSpeed).ToString(CultureInfo.InvariantCulture));
+        json.Add("steer", System.Convert.ToSingle(steer).ToString(CultureInfo.InvariantCulture));
         json.Add("score", score.ToString());
         json.Add("gear", gear.ToString());
-        json.Add("timestamp", string.Format("{0:F2}", (float)(Time.time * 1000d)));
+        json.Add("timestamp", string.Format(CultureInfo.InvariantCulture, "{0:F2}", (float)(Time.time * 1000d)));
 
         return json;
 
@@ -118,27 +119,27 @@ public class snapShot{
         try {
 
             Hashtable JSON = MiniJsonExtensions.hashtableFromJson(jsonString);
-            float.TryParse(JSON["px"] as string, out px);
-            float.TryParse(JSON["py"] as string, out py);
-            float.TryParse(JSON["pz"] as string, out pz);
-            float.TryParse(JSON["qx"] as string, out qx);
-            float.TryParse(JSON["qy"] as string, out qy);
-            float.TryParse(JSON["qz"] as string, out qz);
-            float.TryParse(JSON["qw"] as string, out qw);
-            float.TryParse(JSON["vx"] as string, out vx);
-            float.TryParse(JSON["vy"] as string, out vy);
-            float.TryParse(JSON["vz"] as string, out vz);
-            float.TryParse(JSON["vax"] as string, out vax);
-            float.TryParse(JSON["vay"] as string, out vay);
-            float.TryParse(JSON["vaz"] as string, out vaz);
-            float.TryParse(JSON["motor_speed"] as string, out motorSpeed);
-            float.TryParse(JSON["car_speed"] as string, out carSpeed);
-            float.TryParse(JSON["slide_speed"] as string, out slideSpeed);
-            float.TryParse(JSON["steer"] as string, out steer);
+            float.TryParse(JSON["px"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out px);
+            float.TryParse(JSON["py"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out py);
+            float.TryParse(JSON["pz"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out pz);
+            float.TryParse(JSON["qx"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out qx);
+            float.TryParse(JSON["qy"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out qy);
+            float.TryParse(JSON["qz"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out qz);
+            float.TryParse(JSON["qw"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out qw);
+            float.TryParse(JSON["vx"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out vx);
+            float.TryParse(JSON["vy"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out vy);
+            float.TryParse(JSON["vz"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out vz);
+            float.TryParse(JSON["vax"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out vax);
+            float.TryParse(JSON["vay"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out vay);
+            float.TryParse(JSON["vaz"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out vaz);
+            float.TryParse(JSON["motor_speed"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out motorSpeed);
+            float.TryParse(JSON["car_speed"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out carSpeed);
+            float.TryParse(JSON["slide_speed"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out slideSpeed);
+            float.TryParse(JSON["steer"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out steer);
             long.TryParse(JSON["score"] as string, out score);
             int.TryParse(JSON["gear"] as string, out gear);
             double gametime = 0;
-            double.TryParse(JSON["timestamp"] as string, out gametime);
+            double.TryParse(JSON["timestamp"] as string, NumberStyles.Float, CultureInfo.InvariantCulture, out gametime);
             return JSON;
 
         } catch (System.Exception ex) {
