@@ -1,777 +1,952 @@
 using UnityEngine;
-using System;
+using System.Collections.Generic;
+using com.shephertz.app42.paas.sdk.csharp;
+using com.shephertz.app42.paas.sdk.csharp.storage;
+using Trollpants.CloudOnce;
+using Trollpants.CloudOnce.Internal;
+using Trollpants.CloudOnce.Internal.Providers;
+using WellFired;
 
-public partial class MenuManager : MonoBehaviour {
+using UnityEngine.Events;
 
-	// Tuning -> Performance  ================================================================
-	private void UpdateTurboPerfStatus(int indexPerfTurbo, bool updateSelectedPerf = true) {
-		isItemOwned = false;
+public enum MenuMode
+{
+	intro, idle, select, buy,
+	mainMenu, carSelection, trackSelection, careerSelection, tuningSelection, customizationSelection,
+	performanceSelection, handlingSelection, transmissionSelection, bodyColorSelection, vinylSelection,
+	rimSelection, rimColorSelection, tireSelection, engineSelection, turboSelection, turboPurchase,
+	firmwareSelection, airIntakeSelection, exhaustSelection, weightRedSelection, suspHeightSelection,
+	shiftTimeSelection, camberSelection, steeringAngleSelection, weightDistrSelection,
+	gearRatiosSelection, tireTypeSelection, bottomMenu = intro
+}
+
+public partial class MenuManager : MonoBehaviour
+{
+	public GameObject spawnPosition;
+	private Quaternion initialSpawnRotation;
+	public Transform rotatingPlatform;
+	public AudioSource menuMusicIntro;
+	public AudioSource menuMusicLoop;
+	public AudioSource cashSound;
+	public USSequencer introSequence;
+	public GameObject InitialMenu;
+	public GameObject selectMenu;
+	public GameObject customizationsMenu;
+	public GameObject customizationsPanel;
+	public GameObject draggablePanel;
+	public GameObject PlayerProfilePanel;
+	public GameObject tuningMenu;
+	public GameObject performanceMenu;
+	public GameObject handlingMenu;
+	public GameObject transmissionMenu;
+	public GameObject cashRoot;
+	public UILabel selectLabel;
+	public UILabel cashLabel;
+	public GameObject leftArrow;
+	public GameObject rightArrow;
+	public PersistentData persistentData;
+	public GameObject leadTrackNamePosition;
+	public UILabel TrackNameLeaderboardLabel;
+	
+	
+	public GameObject selectionName;
+	private UILabel selectionNameLabel;
+	public GameObject selectionNameCost;
+	private UILabel selectionNameCostLabel;
+	public UILabel requirementsLabel;
+	public UILabel selectionNameLabelChampionship;
+	
+	public UILabel bestResultLabel;
+
+	public UILabel LoadingLabel;
+
+	public UISprite lockerSprite;
+	private GameObject paidOnlySprite;
+	public GameObject paidOnlySpriteVehicle;
+	public UISprite flagWelcome;
+	public UISprite flagCountry;
+	public UISprite flagWorld;
+	public UISprite flagProfile;
+	
+	private UIRoot uiRoot;
+	
+	public GameObject lockedPanel;
+	public GameObject buyPanel;
+	public GameObject InAppPurchasePanel;
+	public UILabel buyLabel;
+	public GameObject buyPanelFreeVersion;
+	public GameObject SubmitScorePanel;
+	
+	public GameObject LeaderboardPanel;
+	public int leaderboardClonesNumber = 50;
+	[HideInInspector]
+	public bool renderScores = true;
+	private static GameObject[] leaderboardClones;
+	private UIGrid leaderboardGrid;
+	private UIScrollView leaderboardScrollView;
+	
+	public GameObject exitPanel;
+	public GameObject careerPanel;
+	public GameObject tracksPanel;
+	public UILabel championshipName;
+	public UIGrid championshipGrid;
+	private static GameObject[] championshipClones = new GameObject[4];
+
+	public GameObject leaderboardError;
+
+	public GameObject rotateButton;
+	public UISprite trackSprite;
+	
+	public UIGrid carsGrid;
+	public GameObject referenceEntryCar;
+	public UIGrid tracksGrid;
+	public GameObject referenceEntryTrack;
+	public UIGrid champsGrid;
+	public GameObject referenceEntryChamp;
+	public UIGrid thumbsGrid;
+	public GameObject referenceEntryThumb;
+	
+	public UIAtlas referenceAtlas;
+	private UISprite[] backgrounds;
+	private UISprite[] thumbSprites;
+	private GameObject[] stages;
+	private GameObject[] thumbsGOs;
+	private GameObject[] ownedGOs;
+	private GameObject[] thumbClones;
+	private GameObject[] trackClones;
+	private GameObject[] champClones;
+	private GameObject[] carClones;
+	
+	public UILabel carSpecsValues;
+	private GameObject carSpecsValuesFrame;
+	
+	public GameObject gridGameObject;
+	public Texture2D gridTexture;
+	
+	public UILabel powerLabel;
+	public UILabel torqueLabel;
+	public UILabel RPMLabel;
+	public UILabel speedLabel;
+	public UILabel RPMLabelGears;
+	private Color[] buffer;
+	
+	// Cached references:
+	public GameObject carSpecsButton;
+	public GameObject carDropButton;
+	public GameObject carTuningButton;
+	public GameObject carCustomizationButton;
+	public GameObject careerButton;
+	public UISprite nextButton;
+	public GameObject raceButton;
+	public GameObject bottomLeftButtons;
+	public GameObject bottomRightButtons;
+	
+	public GameObject changeRimColorButton;
+	public GameObject changeTireButton;
+	
+	public UIToggle leaderboardLocalChk;
+	public UIToggle leaderboardOnlineWorldChk;
+	public UIToggle leaderboardOnlineCountryChk;
+	public UIToggle leaderboardDriftRaceChk;
+	public UIToggle leaderboardTimeAttackRaceChk;
+	public LeaderboardType leaderboardType;
+
+	public UIToggle driftRaceChk;
+	public UIToggle timeAttackRaceChk;
+	public UIToggle freerideChk;
+
+
+	private float rotateSpeed, rotateFactor = 2f;
+	private bool rotateButtonPressed;
+	
+	public float curveFactor = 1f;
+	
+	private CarDynamics carDynamics;
+	private Drivetrain drivetrain;
+	
+	public int cost;
+	private string costText;
+	
+	private Query query;
+	private StorageService  storageService;
+	private string dbName;
+	private string collectionName;
+	private string sortField, orderByKey;
+	
+	private float currentMousePositon;
+	public float deltaPosition;
+	private float lastMousePositon;
+	
+	public bool isBodyColorSelected;
+	public bool isVilynSelected;
+	
+	
+	// BEGIN UI update
+	public UILabel playerName;
+	public UILabel welcomePlayerName;
+	public UILabel totalPoints;
+	public UILabel cash;
+	public UILabel vehiclesUnlockedLabel;
+	public UILabel tracksUnlockedLabel;
+	public UILabel champsUnlockedLabel;
+	
+	
+	public GameObject currentVehicle;
+	
+	public UISprite facebook500;
+	
+	public bool isNextPage;
+	public bool isSelectionChanged;
+	
+	public GameObject buyFullGameButton;
+	
+	public MenuMode mode;
+	// END UI update
+	
+	// Vehicle and Player Indexes
+	public int indexC;
+	public int indexCInternal;
+	private int previousIndexC;
+	public int indexT;
+	private int previousIndexT;
+	public int indexCR;
+	public int previousIndexCR;
+	private int indexInC;
+	private int indexLead;
+	private int indexThumb;
+	public int indexVinyl;
+	public int indexBodyColor;
+	public int indexRim;
+	public int indexRimColor;
+	public int indexTire;
+	public int indexPerfEngine;
+	public int indexPerfTurbo;
+	public int indexPerfFirmware;
+	public int indexPerfAirIntake;
+	public int indexPerfExhaust;
+	public int indexPerfWeightRed;
+	public int indexPerfSuspHeight;
+	public int indexPerfShiftTime;
+	public int previousIndex;
+	public int originalIndex;
+	
+	public UISlider frontCamberSlider;
+	public UILabel frontCamberValue;
+	public UISlider rearCamberSlider;
+	public UILabel rearCamberValue;
+	public UISlider steeringAngleSlider;
+	public UILabel steeringAngleValue;
+	public UISlider weightDistrSlider;
+	public UILabel WeightDistrValue;
+	
+	// Gear Ratios
+	public GameObject gearRatiosPanel;
+	public GameObject tireTypePanel;
+	public UISlider[] gearRatiosSlider;
+	private UILabel[] gearRatiosValue;
+	public UISlider finalRatioSlider;
+	private UILabel finalRatioValue;
+	
+	private PitchCamera pitchCamera;
+	
+	public bool loading;
+	public bool saving;
+	private bool nextLevelLoading;
+	
+	private Quaternion targetRotation;
+	private Vector3 targetPosition;
+	
+	public bool canBuy, isCashEnough;
+	private string reasonText;
+	public bool isItemOwned;
+	private bool onlyInPaidVersion;
+	
+	public bool goBack, isStartRace, isBuying;
+	
+	private float timer;
+	
+	public int startingPoint;
+	private int i, j;
+
+	//Start upgradevalue
+	
+	private int maxRPM;
+	private float upgradedMaxTorque;
+	private float upgradedMaxPower;
+	public float multiplier;
+	private float oldFinalDriveRatio;
+	private float maxSpeed;
+	// End 
+
+	private Color[] colors;
+	
+	
+	private float yaw;
+	private float yawSmoothed;
+	private float deltaYaw;
+	private float yawSpeed = 1f;
+	public float originalEulerAngleY;
+	public GameObject adSampleTexture;
+	public UISprite googleSigninSignOutSprite;
+	public UIButton cloudButton;
+	private bool showDialogPanelOnCloudSaveComplete;
+	private bool newCloudValues;
+	
+	private void Awake()
+	{
+		Debug.Log ("yawSpeed " + yawSpeed);
+		if(adSampleTexture)
+		{
+			adSampleTexture.SetActive(false);
+		}
 		
-		//check if selected performance is owned
-		for (int j = 0;j<persistentData.vehicles[indexC].customizations.ownedTurboPerformances.Length;j++){
-			if (persistentData.vehicles[indexC].customizations.ownedTurboPerformances[j].indexPerf == indexPerfTurbo){
-				isItemOwned = true;
-				if(updateSelectedPerf){
-					persistentData.vehicles[indexC].customizations.selectedTurboPerf = j;
+		persistentData = FindObjectOfType(typeof(PersistentData)) as PersistentData;
+		
+		if(spawnPosition != null)
+		{
+			initialSpawnRotation = spawnPosition.transform.rotation;
+		}
+		else
+		{
+			spawnPosition = new GameObject();
+		}
+		
+		App42API.Initialize("YOUR_APP42_API_KEY", Crypto.Decrypt("b77ac72569071e9cd0cec504629c052ac8b2ed5ac32b4355eb666dce150a9d2e"));
+		dbName = "LEADERBOARD";
+		collectionName = "leaderboard";
+		storageService =  App42API.BuildStorageService();
+		
+		uiRoot = FindObjectOfType(typeof(UIRoot)) as UIRoot;
+		
+		persistentData.inGame = false;
+		persistentData.guiSplashTexture.texture = null;
+		persistentData.guiLoadingTexture.gameObject.SetActive(false);
+		persistentData.guiSavingTexture.gameObject.SetActive(false);
+
+		Resources.UnloadUnusedAssets();
+
+		OnCancelVolumeChange();
+		
+		menuMusicLoop.ignoreListenerVolume = true;
+		menuMusicIntro.ignoreListenerVolume = true;
+		
+		menuMusicIntro.playOnAwake = false;
+		menuMusicLoop.playOnAwake = false;
+		menuMusicLoop.mute = true;
+		menuMusicLoop.loop = true;
+		
+		buffer = gridTexture.GetPixels();
+		
+		colors = new Color[]{Color.red, Color.blue, Color.blue, Color.green, Color.yellow, Color.magenta, Color.black, Color.gray};
+		
+		newCloudValues = false;
+		
+		Cloud.Provider.OnCloudLoadComplete += OnCloudLoadComplete;
+		Cloud.Provider.OnCloudSaveComplete += OnCloudSaveComplete;
+		Cloud.Provider.OnNewCloudValues += OnNewCloudValues;
+		Cloud.Provider.OnInitializeComplete += OnInitializeComplete;
+		
+		if(PlayerPrefs.GetString("IsSignedIn", "false") == "true")
+		{
+			SignIn ();			
+		}
+		else
+		{
+			OnInitializeComplete();
+		}
+		
+		Init();
+		
+		if(persistentData.paidVersion || Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.OSXEditor)
+		{
+			buyFullGameButton.SetActive(false);
+			if(persistentData.showAds)
+			{
+				if(Application.isEditor && adSampleTexture)
+				{
+					adSampleTexture.SetActive(true);
+				}
+				
+				persistentData.RequestBanner();
+				persistentData.ShowBanner();
+			}
+			else if(adSampleTexture)
+			{
+				adSampleTexture.SetActive(false);
+			}
+		}
+		else
+		{
+			buyFullGameButton.SetActive(true);
+			
+			FindChildGOByName(buyFullGameButton, "LimitedOffer").SetActive(false);
+
+			if(!persistentData.purchaseMade)
+			{
+				if(Application.isEditor && adSampleTexture)
+				{
+					adSampleTexture.SetActive(true);
+				}
+				
+				persistentData.RequestBanner();
+				persistentData.ShowBanner();
+			}
+		}
+	}
+	
+	private void Init()
+	{
+		if(persistentData.shouldPromptLater)
+			UniRate.Instance.PromptIfNetworkAvailable();
+		
+		isItemOwned = false;
+		canBuy = true;
+		nextLevelLoading = false;
+		goBack = false;
+		
+		mode = MenuMode.intro;
+		
+		Time.timeScale = 1f;
+		AudioListener.pause = false;
+		
+		if(!menuMusicIntro.isPlaying && !menuMusicLoop.isPlaying)
+		{
+			menuMusicIntro.Play();
+			menuMusicLoop.PlayScheduled(AudioSettings.dspTime + menuMusicIntro.clip.length);
+		}
+		
+		pitchCamera = Camera.main.GetComponent<PitchCamera>();
+		if(pitchCamera != null)
+		{
+			if(pitchCamera.cameraOnPosition)
+			{
+				pitchCamera.active = false;
+				if(introSequence != null && !introSequence.IsPlaying)
+				{
+					introSequence.Play();
 				}
 			}
 		}
-	}
-	
-	private void OnSelectFirmwarePerformanceClick() {
-		if (mode == MenuMode.carSelection &&  !isItemOwned){
-			if (onlyInPaidVersion && !persistentData.paidVersion){
-				ShowBuyPanelFreeVersion();
-			}else{
-				//show Locked panel
-				string message = "Locked\n\n";
-				message += "Buy this car before applying any customization\n";
-				ShowDialogPanel(message, true);
-			}
-		}else if (mode != MenuMode.firmwareSelection) {			
-			mode = MenuMode.firmwareSelection;
-
-			pitchCamera.SetTarget(4, true, null, persistentData.vehicles[indexC].positionShiftZ);
-			
-			tuningMenu.SetActive(false);
-			performanceMenu.SetActive(false);
-			
-			draggablePanel.SetActive(true);
-			LoadThumbsClones();
-		}
-	}
-
-	private void OnChangeFirmwarePerformanceClick(bool setOldIndex = true) {
-		UpdateFirmwarePerfStatus(indexPerfFirmware);
-
-		selectionName.SetActive(true);
-		selectionNameLabel.text = persistentData.firmwarePerformances[indexPerfFirmware].name;
-
-		if (!isItemOwned) {
-			cost = persistentData.firmwarePerformances[indexPerfFirmware].cost;
-			selectionNameCost.SetActive(true);
-			selectionNameCostLabel.text = cost + string.Empty;
-		}else{
-			if(originalIndex != indexPerfFirmware){
-				isSelectionChanged = true;
-			}
-			nextButton.spriteName = "GO_button";
-			selectionNameCost.SetActive(false);
-			cost = 0;
-		}
-
-		if (setOldIndex) {
-			backgrounds[previousIndex].spriteName = "backgroundSelected";
-		}
-		if(backgrounds[indexPerfFirmware]!=null){
-			backgrounds[indexPerfFirmware].spriteName = "backgroundUnselected";
-		}
-
-		if (indexPerfFirmware <= persistentData.vehicles[indexC].customizations.ownedFirmwarePerformances.Length) {
-			canBuy = true;
-		}
-		else {
-			canBuy = false;
-		}
-		if (!canBuy) {
-			reasonText = "Locked\n\n";
-			reasonText += "Buy all the previous upgrades to unlock this one\n";
-		} else {
-			reasonText = string.Empty;
-		}
-
-		persistentData.ChangeFirmwarePerformance(currentVehicle, indexPerfFirmware, indexC);
-		LoadLocalVehicleProfile(false);
-
-		//update CarSpecs with the new character
-		UpdateCarSpecsUI();
-	}
-
-	private void UpdateFirmwarePerfStatus(int indexPerfFirmware, bool updateSelectedPerf = true) {
-		isItemOwned = false;
 		
-		//check if selected performance is owned
-		for (int j = 0;j<persistentData.vehicles[indexC].customizations.ownedFirmwarePerformances.Length;j++){
-			if (persistentData.vehicles[indexC].customizations.ownedFirmwarePerformances[j].indexPerf == indexPerfFirmware){
-				isItemOwned = true;
-				if(updateSelectedPerf){
-					persistentData.vehicles[indexC].customizations.selectedFirmwarePerf = j;
-				}
-			}
-		}	
-	}
-
-	private void OnSelectAirIntakePerformanceClick() {
-		if (mode == MenuMode.carSelection &&  !isItemOwned){
-			if (onlyInPaidVersion && !persistentData.paidVersion){
-				ShowBuyPanelFreeVersion();
-			}else{
-				//show Locked panel
-				string message = "Locked\n\n";
-				message += "Buy this car before applying any customization\n";
-				ShowDialogPanel(message, true);
-			}
-		}else if (mode != MenuMode.airIntakeSelection) {
-			mode = MenuMode.airIntakeSelection;
-
-			pitchCamera.SetTarget(4, true, null, persistentData.vehicles[indexC].positionShiftZ);
-
-			tuningMenu.SetActive(false);
-			performanceMenu.SetActive(false);
-
-			draggablePanel.SetActive(true);
-			LoadThumbsClones();
+		string raceMode = PlayerPrefs.GetString("raceMode", "driftRace");
+		if(raceMode == "driftRace")
+		{
+			persistentData.raceMode = RaceMode.driftRace;
 		}
-	}
-
-	private void OnChangeAirIntakePerformanceClick(bool setOldIndex = true) {
-		UpdateAirIntakePerfStatus(indexPerfAirIntake);
-
-		selectionName.SetActive(true);
-		selectionNameLabel.text = persistentData.airIntakePerformances[indexPerfAirIntake].name;
-
-		if (!isItemOwned) {
-			cost = persistentData.airIntakePerformances[indexPerfAirIntake].cost;
-			selectionNameCost.SetActive(true);
-			selectionNameCostLabel.text = cost + string.Empty;
-		}else{
-			if(originalIndex != indexPerfAirIntake){
-				isSelectionChanged = true;
-			}
-			nextButton.spriteName = "GO_button";
-			selectionNameCost.SetActive(false);
-			cost = 0;
+		else if(raceMode == "timeAttackRace")
+		{
+			persistentData.raceMode = RaceMode.timeAttackRace;
 		}
-
-		if (setOldIndex) {
-			backgrounds[previousIndex].spriteName = "backgroundSelected";
-		}
-		if(backgrounds[indexPerfAirIntake]!=null){
-			backgrounds[indexPerfAirIntake].spriteName = "backgroundUnselected";
+		else if(raceMode == "freeRide")
+		{
+			persistentData.raceMode = RaceMode.freeRide;
 		}
 		
-		if (indexPerfAirIntake <= persistentData.vehicles[indexC].customizations.ownedAirIntakePerformances.Length) {
-			canBuy = true;
-		}
-		else {
-			canBuy = false;
-		}
-		if (!canBuy) {
-			reasonText = "Locked\n\n";
-			reasonText += "Buy all the previous upgrades to unlock this one\n";
-		} else {
-			reasonText = string.Empty;
+		tracksPanel.SetActive(false);
+		careerPanel.SetActive(false);
+		
+		if(careerButton != null)
+		{
+			careerButton.SetActive(true);
 		}
 
-		persistentData.ChangeAirIntakePerformance(currentVehicle, indexPerfAirIntake, indexC);
-		LoadLocalVehicleProfile(false);
-
-		//update CarSpecs with the new character
-		UpdateCarSpecsUI();
-	}
-
-	private void UpdateAirIntakePerfStatus(int indexPerfAirIntake, bool updateSelectedPerf = true) {
-		isItemOwned = false;
-
-		//check if selected performance is owned
-		for (int j = 0;j<persistentData.vehicles[indexC].customizations.ownedAirIntakePerformances.Length;j++){
-			if (persistentData.vehicles[indexC].customizations.ownedAirIntakePerformances[j].indexPerf == indexPerfAirIntake){
-				isItemOwned = true;
-				if(updateSelectedPerf){
-					persistentData.vehicles[indexC].customizations.selectedAirIntakePerf = j;
-				}
-			}
-		}	
-	}
-
-	private void OnSelectExhaustPerformanceClick() {
-		if (mode == MenuMode.carSelection &&  !isItemOwned){
-			if (onlyInPaidVersion && !persistentData.paidVersion){
-				ShowBuyPanelFreeVersion();
-			}else{
-				//show Locked panel
-				string message = "Locked\n\n";
-				message += "Buy this car before applying any customization\n";
-				ShowDialogPanel(message, true);
-			}
-		}else if (mode != MenuMode.exhaustSelection) {
-			mode = MenuMode.exhaustSelection;
-
-			pitchCamera.SetTarget(4, true, null, persistentData.vehicles[indexC].positionShiftZ);
-
-			tuningMenu.SetActive(false);
-			performanceMenu.SetActive(false);
-
-			draggablePanel.SetActive(true);
-			LoadThumbsClones();
-		}
-	}
-
-	private void OnChangeExhaustPerformanceClick(bool setOldIndex = true) {
-		UpdateExhaustPerfStatus(indexPerfExhaust);
-
-		selectionName.SetActive(true);
-		selectionNameLabel.text = persistentData.exhaustPerformances[indexPerfExhaust].name;
-
-		if (!isItemOwned) {
-			cost = persistentData.exhaustPerformances[indexPerfExhaust].cost;
-			selectionNameCost.SetActive(true);
-			selectionNameCostLabel.text = cost + string.Empty;
-		}else{
-			if(originalIndex != indexPerfExhaust){
-				isSelectionChanged = true;
-			}
-			nextButton.spriteName = "GO_button";
-			selectionNameCost.SetActive(false);
-			cost = 0;
-		}
-
-		if (setOldIndex) {
-			backgrounds[previousIndex].spriteName = "backgroundSelected";
-		}
-		if(backgrounds[indexPerfExhaust]!=null){
-			backgrounds[indexPerfExhaust].spriteName = "backgroundUnselected";
+		if(raceButton != null)
+		{
+			raceButton.SetActive(true);
 		}
 		
-		if (indexPerfExhaust <= persistentData.vehicles[indexC].customizations.ownedExhaustPerformances.Length) {
-			canBuy = true;
-		}
-		else {
-			canBuy = false;
-		}
-		if (!canBuy) {
-			reasonText = "Locked\n\n";
-			reasonText += "Buy all the previous upgrades to unlock this one\n";
-		} else {
-			reasonText = string.Empty;
-		}
+		InitialMenu.SetActive(true);
+		selectMenu.SetActive(false);
+		customizationsMenu.SetActive(false);
+		
+		selectLabel.gameObject.SetActive(false);
+		
+		rotateButton.SetActive(false);
 
-		persistentData.ChangeExhaustPerformance(currentVehicle, indexPerfExhaust, indexC);
-		LoadLocalVehicleProfile(false);
-
-		//update CarSpecs with the new character
-		UpdateCarSpecsUI();
-	}
-
-	private void UpdateExhaustPerfStatus(int indexPerfExhaust, bool updateSelectedPerf = true) {
-		isItemOwned = false;
+		leftArrow.SetActive(false);
+		rightArrow.SetActive(false);
 		
-		//check if selected performance is owned
-		for (int j = 0;j<persistentData.vehicles[indexC].customizations.ownedExhaustPerformances.Length;j++){
-			if (persistentData.vehicles[indexC].customizations.ownedExhaustPerformances[j].indexPerf == indexPerfExhaust){
-				isItemOwned = true;
-				if(updateSelectedPerf){
-					persistentData.vehicles[indexC].customizations.selectedExhaustPerf = j;
-				}
-			}
-		}	
-	}
-
-	private void OnSelectWeightRedClick() {
-		if (mode == MenuMode.carSelection &&  !isItemOwned){
-			if (onlyInPaidVersion && !persistentData.paidVersion){
-				ShowBuyPanelFreeVersion();
-			}else{
-				//show Locked panel
-				string message = "Locked\n\n";
-				message += "Buy this car before applying any customization\n";
-				ShowDialogPanel(message, true);
-			}
-		}else if (mode != MenuMode.weightRedSelection) {
-			onlyInPaidVersion = false;
-
-			mode = MenuMode.weightRedSelection;
-
-			pitchCamera.SetTarget(5, true, null, persistentData.vehicles[indexC].positionShiftZ);
-			
-			tuningMenu.SetActive(false);
-			handlingMenu.SetActive(false);
-			transmissionMenu.SetActive(false);
-			draggablePanel.SetActive(true);
-
-			frontCamberSlider.transform.parent.gameObject.SetActive(false);
-			steeringAngleSlider.transform.parent.gameObject.SetActive(false);
-			tireTypePanel.SetActive(false);
-			carDynamics.axles.frontAxle.wheels[0].steering = carDynamics.axles.frontAxle.wheels[1].steering = 0;
-			weightDistrSlider.transform.parent.gameObject.SetActive(false);
-			gearRatiosPanel.SetActive(false);
-			carSpecsValues.transform.parent.parent.parent.gameObject.SetActive(true);
-			carSpecsValuesFrame.SetActive(true);	
-			
-			gridGameObject.SetActive(false);
-			
-			LoadThumbsClones();
-		}
-	}
-	
-	private void OnChangeWeightRedClick(bool setOldIndex = true) {
-		UpdateWeightRedPerfStatus(indexPerfWeightRed);
-		
-		selectionName.SetActive(true);
-		selectionNameLabel.text = persistentData.weightRedPerformances[indexPerfWeightRed].name;
-		
-		if (!isItemOwned) {
-			cost = persistentData.weightRedPerformances[indexPerfWeightRed].cost;
-			selectionNameCost.SetActive(true);
-			selectionNameCostLabel.text = cost + string.Empty;
-		}else{
-			if(originalIndex != indexPerfWeightRed){
-				isSelectionChanged = true;
-			}
-			nextButton.spriteName = "GO_button";
-			selectionNameCost.SetActive(false);
-			cost = 0;
-		}
-		
-		if (setOldIndex) {
-			backgrounds[previousIndex].spriteName = "backgroundSelected";
-		}
-		if(backgrounds[indexPerfWeightRed]!=null){
-			backgrounds[indexPerfWeightRed].spriteName = "backgroundUnselected";
-		}
-		
-		if (indexPerfWeightRed <= persistentData.vehicles[indexC].customizations.ownedWeightRedPerformances.Length) {
-			canBuy = true;
-		}
-		else {
-			canBuy = false;
-		}
-		if (!canBuy) {
-			reasonText = "Locked\n\n";
-			reasonText += "Buy all the previous upgrades to unlock this one\n";
-		} else {
-			reasonText = string.Empty;
-		}
-		persistentData.ChangeWeightRedPerformance(currentVehicle, indexPerfWeightRed, indexC);
-		LoadLocalVehicleProfile(false);
-		
-		//update CarSpecs with the new character
-		UpdateCarSpecsUI();
-	}
-	
-	private void UpdateWeightRedPerfStatus(int indexPerfWeightRed, bool updateSelectedPerf = true) {
-		isItemOwned = false;
-		
-		//check if selected performance is owned
-		for (int j = 0;j<persistentData.vehicles[indexC].customizations.ownedWeightRedPerformances.Length;j++){
-			if (persistentData.vehicles[indexC].customizations.ownedWeightRedPerformances[j].indexPerf == indexPerfWeightRed){
-				isItemOwned = true;
-				if(updateSelectedPerf){
-					persistentData.vehicles[indexC].customizations.selectedWeightRedPerf = j;
-				}
-			}
-		}	
-	}
-	
-	private void OnSelectSuspHeightClick() {
-		if (mode == MenuMode.carSelection &&  !isItemOwned){
-			if (onlyInPaidVersion && !persistentData.paidVersion){
-				ShowBuyPanelFreeVersion();
-			}else{
-				//show Locked panel
-				string message = "Locked\n\n";
-				message += "Buy this car before applying any customization\n";
-				ShowDialogPanel(message, true);
-			}
-		}else if (mode != MenuMode.suspHeightSelection) {
-			onlyInPaidVersion = false;
-
-			mode = MenuMode.suspHeightSelection;
-
-			pitchCamera.SetTarget(5, true, null, persistentData.vehicles[indexC].positionShiftZ);
-			
-			tuningMenu.SetActive(false);
-			handlingMenu.SetActive(false);
-			transmissionMenu.SetActive(false);
-			draggablePanel.SetActive(true);
-			frontCamberSlider.transform.parent.gameObject.SetActive(false);
-			steeringAngleSlider.transform.parent.gameObject.SetActive(false);
-			tireTypePanel.SetActive(false);
-			carDynamics.axles.frontAxle.wheels[0].steering = carDynamics.axles.frontAxle.wheels[1].steering = 0;
-			weightDistrSlider.transform.parent.gameObject.SetActive(false);
-			gearRatiosPanel.SetActive(false);
-			carSpecsValues.transform.parent.parent.parent.gameObject.SetActive(false);
-			gridGameObject.SetActive(false);
-			
-			LoadThumbsClones();
-		}
-	}
-	
-	private void OnChangeSuspHeightClick(bool setOldIndex = true) {
-		UpdateSuspHeightPerfStatus(indexPerfSuspHeight);
-		
-		selectionName.SetActive(true);
-		selectionNameLabel.text = persistentData.suspHeightPerformances[indexPerfSuspHeight].name;
-		
-		if (!isItemOwned) {
-			cost = persistentData.suspHeightPerformances[indexPerfSuspHeight].cost;
-			selectionNameCost.SetActive(true);
-			selectionNameCostLabel.text = cost + string.Empty;
-		}else{
-			if(originalIndex != indexPerfSuspHeight){
-				isSelectionChanged = true;
-			}
-			nextButton.spriteName = "GO_button";
-			selectionNameCost.SetActive(false);
-			cost = 0;
-		}
-		
-		if (setOldIndex) {
-			backgrounds[previousIndex].spriteName = "backgroundSelected";
-		}
-		if(backgrounds[indexPerfSuspHeight]!=null){
-			backgrounds[indexPerfSuspHeight].spriteName = "backgroundUnselected";
-		}
-		
-		if (indexPerfSuspHeight <= persistentData.vehicles[indexC].customizations.ownedSuspHeightPerformances.Length) {
-			canBuy = true;
-		}
-		else {
-			canBuy = false;
-		}
-		if (!canBuy) {
-			reasonText = "Locked\n\n";
-			reasonText += "Buy all the previous upgrades to unlock this one\n";
-		} else {
-			reasonText = string.Empty;
-		}
-		persistentData.ChangeSuspHeightPerformance(currentVehicle, indexPerfSuspHeight, indexC);
-		LoadLocalVehicleProfile(false);
-	}
-	
-	private void UpdateSuspHeightPerfStatus(int indexPerfSuspHeight, bool updateSelectedPerf = true) {
-		isItemOwned = false;
-		
-		//check if selected performance is owned
-		for (int j = 0;j<persistentData.vehicles[indexC].customizations.ownedSuspHeightPerformances.Length;j++){
-			if (persistentData.vehicles[indexC].customizations.ownedSuspHeightPerformances[j].indexPerf == indexPerfSuspHeight){
-				isItemOwned = true;
-				if(updateSelectedPerf){
-					persistentData.vehicles[indexC].customizations.selectedSuspHeightPerf = j;
-				}
-			}
-		}	
-	}
-	
-	private void OnSelectShiftTimeClick() {
-		if (mode == MenuMode.carSelection &&  !isItemOwned){
-			if (onlyInPaidVersion && !persistentData.paidVersion){
-				ShowBuyPanelFreeVersion();
-			}else{
-				//show Locked panel
-				string message = "Locked\n\n";
-				message += "Buy this car before applying any customization\n";
-				ShowDialogPanel(message, true);
-			}
-		}else if (mode != MenuMode.shiftTimeSelection) {
-			onlyInPaidVersion = false;
-
-			mode = MenuMode.shiftTimeSelection;
-
-			pitchCamera.SetTarget(5, true, null, persistentData.vehicles[indexC].positionShiftZ);
-			
-			tuningMenu.SetActive(false);
-			handlingMenu.SetActive(false);
-			transmissionMenu.SetActive(false);
-			draggablePanel.SetActive(true);
-			frontCamberSlider.transform.parent.gameObject.SetActive(false);
-			steeringAngleSlider.transform.parent.gameObject.SetActive(false);
-			carDynamics.axles.frontAxle.wheels[0].steering = carDynamics.axles.frontAxle.wheels[1].steering = 0;
-			weightDistrSlider.transform.parent.gameObject.SetActive(false);
-			gearRatiosPanel.SetActive(false);
-			carSpecsValues.transform.parent.parent.parent.gameObject.SetActive(true);
-			carSpecsValuesFrame.SetActive(true);	
-			
-			gridGameObject.SetActive(false);
-			
-			LoadThumbsClones();
-		}
-	}
-	
-	private void OnChangeShiftTimeClick(bool setOldIndex = true) {
-		UpdateShiftTimePerfStatus(indexPerfShiftTime);
-		
-		selectionName.SetActive(true);
-		selectionNameLabel.text = persistentData.shiftTimePerformances[indexPerfShiftTime].name;
-		
-		if (!isItemOwned) {
-			cost = persistentData.shiftTimePerformances[indexPerfShiftTime].cost;
-			selectionNameCost.SetActive(true);
-			selectionNameCostLabel.text = cost + string.Empty;
-		}else{
-			if(originalIndex != indexPerfShiftTime){
-				isSelectionChanged = true;
-			}
-			nextButton.spriteName = "GO_button";
-			selectionNameCost.SetActive(false);
-			cost = 0;
-		}
-		
-		if (setOldIndex) {
-			backgrounds[previousIndex].spriteName = "backgroundSelected";
-		}
-		if(backgrounds[indexPerfShiftTime]!=null){
-			backgrounds[indexPerfShiftTime].spriteName = "backgroundUnselected";
-		}
-		
-		if (indexPerfShiftTime <= persistentData.vehicles[indexC].customizations.ownedShiftTimePerformances.Length) {
-			canBuy = true;
-		}
-		else {
-			canBuy = false;
-		}
-		if (!canBuy) {
-			reasonText = "Locked\n\n";
-			reasonText += "Buy all the previous upgrades to unlock this one\n";
-		} else {
-			reasonText = string.Empty;
-		}
-		persistentData.ChangeShiftTimePerformance(currentVehicle, indexPerfShiftTime, indexC);
-		LoadLocalVehicleProfile(false);
-		
-		//update CarSpecs with the new character
-		UpdateCarSpecsUI();
-	}
-	
-	private void UpdateShiftTimePerfStatus(int indexPerfShiftTime, bool updateSelectedPerf = true) {
-		isItemOwned = false;
-		
-		//check if selected performance is owned
-		for (int j = 0;j<persistentData.vehicles[indexC].customizations.ownedShiftTimePerformances.Length;j++){
-			if (persistentData.vehicles[indexC].customizations.ownedShiftTimePerformances[j].indexPerf == indexPerfShiftTime){
-				isItemOwned = true;
-				if(updateSelectedPerf){
-					persistentData.vehicles[indexC].customizations.selectedShiftTimePerf = j;
-				}
-			}
-		}	
-	}
-	
-	// Tuning -> Handling  ================================================================
-	private void ToggleHandlingPanels(MenuMode mode, string label) {
-		tuningMenu.SetActive(false);
-		draggablePanel.SetActive(false);
 		carSpecsValues.transform.parent.parent.parent.gameObject.SetActive(false);
-		gridGameObject.SetActive(false);
+		
+		lockedPanel.SetActive(false);
+		
+		if(persistentData.countryDetection.countryCode == "IL")
+		{
+			persistentData.countryDetection.countryCode = string.Empty;
+		}
+		
+		if(persistentData.countryDetection.done && persistentData.countryDetection.countryCode != string.Empty)
+		{
+			if(flagWelcome != null)
+			{
+				flagWelcome.spriteName = persistentData.countryDetection.countryCode;
+			}
+		}
+		else
+		{
+			StartCoroutine(persistentData.countryDetection.Locate());
+		}
+		
+		selectionName.SetActive(true);
+		selectionNameLabel = selectionName.GetComponentInChildren<UILabel>();
 		selectionName.SetActive(false);
-		selectionNameLabel.text = label;
-
-		if (mode == MenuMode.steeringAngleSelection) {
-			steeringAngleSlider.transform.parent.gameObject.SetActive(true);
-		}
-		else {
-			steeringAngleSlider.transform.parent.gameObject.SetActive(false);
-		}
-
-		if (mode == MenuMode.camberSelection) {
-			frontCamberSlider.transform.parent.gameObject.SetActive(true);
-		}
-		else {
-			frontCamberSlider.transform.parent.gameObject.SetActive(false);
-		}
-
-		if (mode == MenuMode.weightDistrSelection) {
-			weightDistrSlider.transform.parent.gameObject.SetActive(true);
-		}
-		else {
-			weightDistrSlider.transform.parent.gameObject.SetActive(false);
-		}
-
-		if (mode == MenuMode.tireTypeSelection) {
-			tireTypePanel.SetActive(true);
-		}
-		else {
-			tireTypePanel.SetActive(false);
-		}
-
-		if (mode == MenuMode.gearRatiosSelection) {
-			gearRatiosPanel.SetActive(true);
-			handlingMenu.SetActive(false);
-		}
-		else {
-			gearRatiosPanel.SetActive(false);
-			handlingMenu.SetActive(true);
-		}
-	}
-
-	private void OnSelectCamberClick() {
-		if (mode == MenuMode.carSelection &&  !isItemOwned){
-			if (onlyInPaidVersion && !persistentData.paidVersion){
-				ShowBuyPanelFreeVersion();
-			}else{
-				//show Locked panel
-				string message = "Locked\n\n";
-				message += "Buy this car before applying any customization\n";
-				ShowDialogPanel(message, true);
-			}
-		}else if (mode != MenuMode.camberSelection) {
-			onlyInPaidVersion = true;
-			paidOnlySprite = FindChildGOByName( frontCamberSlider.transform.parent.gameObject, "PaidVersionOnlySprite");
-			bool showPaidOnlyVersion = (onlyInPaidVersion && ! persistentData.paidVersion);
-			paidOnlySprite.SetActive(showPaidOnlyVersion);
-
-			mode = MenuMode.camberSelection;
-			pitchCamera.SetTarget(6, true, null, persistentData.vehicles[indexC].positionShiftZ);
-
-			ToggleHandlingPanels(mode, "Camber Adjust");
-			
-			carDynamics.axles.frontAxle.wheels[0].steering = carDynamics.axles.frontAxle.wheels[1].steering = 0;
-			if (persistentData.vehicles[indexC].customizations.selectedFrontCamberFactor != -1) {
-				frontCamberSlider.value = persistentData.vehicles[indexC].customizations.selectedFrontCamberFactor;
-			}
-			if (persistentData.vehicles[indexC].customizations.selectedRearCamberFactor != -1) {
-				rearCamberSlider.value = persistentData.vehicles[indexC].customizations.selectedRearCamberFactor;
-			}
-		}
-	}
-
-	public void OnChangeFrontCamberClick() {
-		isSelectionChanged = true;
 		
-		persistentData.vehicles[indexC].customizations.selectedFrontCamberFactor = UIProgressBar.current.value;
-		persistentData.ApplyWheelTuning(carDynamics, indexC, UIProgressBar.current.value, -1, -1);
-
-		frontCamberValue.text = carDynamics.axles.frontAxle.camber + "°";
-	}
-
-	public void OnChangeRearCamberClick() {
-		isSelectionChanged = true;
+		selectionNameCost.SetActive(true);
+		selectionNameCostLabel = selectionNameCost.GetComponentInChildren<UILabel>();
+		selectionNameCost.SetActive(false);
 		
-		persistentData.vehicles[indexC].customizations.selectedRearCamberFactor = UIProgressBar.current.value;
-		persistentData.ApplyWheelTuning(carDynamics, indexC, -1, UIProgressBar.current.value, -1);
+		cashLabel.transform.localPosition = Vector3.zero;
+		selectionNameLabel.transform.localPosition = Vector3.zero;
+		
+		EventDelegate.Add(leaderboardOnlineWorldChk.onChange, OnActivateOnlineWorld);
+		EventDelegate.Add(leaderboardOnlineCountryChk.onChange, OnActivateOnlineCountry);
+		EventDelegate.Add(leaderboardLocalChk.onChange, OnActivateLocal);
 
-		rearCamberValue.text = carDynamics.axles.rearAxle.camber + "°";
+		EventDelegate.Add(leaderboardDriftRaceChk.onChange, OnActivateLeadDriftRace);
+		EventDelegate.Add(leaderboardTimeAttackRaceChk.onChange, OnActivateLeadTimeAttackRace);
+
+		EventDelegate.Add(freerideChk.onChange, OnActivateFreeride);
+		EventDelegate.Add(driftRaceChk.onChange, OnActivateDriftRace);
+		EventDelegate.Add(timeAttackRaceChk.onChange, OnActivateTimeAttackRace);
+
+	}
+	
+	private void Start()
+	{
+		UpdatePlayerUI();
+		UpdateIndexes();
+		UpdatePlayerProfilePanel();
+		
+		renderScores = persistentData.showLeaderBoardOnLevelLoad;
+		
+		if(persistentData.careerMode)
+		{
+			persistentData.selectedChampionship = CodeStage.AntiCheat.PlayerPrefsObscured.GetInt("selectedChampionship", 0);
+			UpdateIndexes();
+			OnCareerClick();
+		}
+		
+		if(persistentData.submitScore)
+		{
+			if(persistentData.autoSubmitScore)
+			{
+				SubmitScore();
+			}
+			else
+			{
+				SubmitScorePanel.SetActive(true);
+			}
+		}
+		
+		// Load first vehicle
+		LoadVehicle();
+	}
+	
+	private void UpdatePlayerUI()
+	{
+		Debug.Log ("UpdatePlayerUI");
+		
+		playerName.text = welcomePlayerName.text = persistentData.playerName;
+		cashLabel.text = "" + persistentData.cash;
+		totalPoints.text = "" + persistentData.totalPoints;
+		
+		if(flagProfile != null)
+		{
+			if(persistentData.countryDetection.done && persistentData.countryDetection.countryCode != string.Empty)
+			{
+				flagProfile.spriteName = persistentData.countryDetection.countryCode;
+			}
+		}
+		
+		facebook500.gameObject.SetActive(!persistentData.facebook500);
 	}
 
-	public void OnResetCamberClick() {
-		frontCamberSlider.value = 0.5f;
-		rearCamberSlider.value = 0.5f;
-	}
-
-	private void OnSelectSteeringAngleClick() {
-		if (mode == MenuMode.carSelection &&  !isItemOwned){
-			if (onlyInPaidVersion && !persistentData.paidVersion){
-				ShowBuyPanelFreeVersion();
-			}else{
-				//show Locked panel
-				string message = "Locked\n\n";
-				message += "Buy this car before applying any customization\n";
-				ShowDialogPanel(message, true);
-			}
-		}else if (mode != MenuMode.steeringAngleSelection) {
-			onlyInPaidVersion = true;
-			paidOnlySprite = FindChildGOByName( steeringAngleSlider.transform.parent.gameObject, "PaidVersionOnlySprite");
-			bool showPaidOnlyVersion = (onlyInPaidVersion && ! persistentData.paidVersion);
-			paidOnlySprite.SetActive(showPaidOnlyVersion);
-
-			mode = MenuMode.steeringAngleSelection;
-			pitchCamera.SetTarget(6, true, null, persistentData.vehicles[indexC].positionShiftZ);
-						
-			ToggleHandlingPanels(mode, "Steering Angle Adjust");
-			
-			carDynamics.axles.frontAxle.wheels[0].steering = carDynamics.axles.frontAxle.wheels[1].steering = 1;
-			if (persistentData.vehicles[indexC].customizations.selectedSteeringAngleFactor != -1) {
-				steeringAngleSlider.value = persistentData.vehicles[indexC].customizations.selectedSteeringAngleFactor;
-			}
+	private void UpdateIndexes ()
+	{
+		Debug.Log ("UpdateIndexes");
+		
+		indexCInternal = persistentData.indexCInternal;
+		indexC = persistentData.selectedVehicle;
+		if(indexCInternal == -1)
+		{
+			indexCInternal = indexC;
+		}
+		
+		previousIndexC = -1;
+		
+		indexT = persistentData.selectedTrack;
+		
+		indexCR = persistentData.selectedChampionship;
+		
+		
+		indexLead = persistentData.selectedTrack;
+		if(indexLead == 0)
+		{
+			indexLead = 1;
 		}
 	}
 
-	public void OnChangeSteeringAngleClick() {
-		isSelectionChanged = true;
+	private void ShowPlayerProfilePanel ()
+	{
+		UpdatePlayerProfilePanel();
+		PlayerProfilePanel.SetActive(true);
 		
-		persistentData.vehicles[indexC].customizations.selectedSteeringAngleFactor = UIProgressBar.current.value;
-		persistentData.ApplyWheelTuning(carDynamics, indexC, -1, -1, UIProgressBar.current.value);
-
-		steeringAngleValue.text = carDynamics.axles.frontAxle.maxSteeringAngle + "°";
 	}
-
-	public void OnResetSteeringAngleClick() {
-		steeringAngleSlider.value = 0.5f;
-	}
-
-	private void OnSelectTireTypeClick() {
-		if (mode == MenuMode.carSelection &&  !isItemOwned){
-			if (onlyInPaidVersion && !persistentData.paidVersion){
-				ShowBuyPanelFreeVersion();
-			}else{
-				//show Locked panel
-				string message = "Locked\n\n";
-				message += "Buy this car before applying any customization\n";
-				ShowDialogPanel(message, true);
+	
+	private void UpdatePlayerProfilePanel ()
+	{
+		cash.text = "" + persistentData.cash;
+		
+		int c = 0;
+		if(champClones == null)
+		{
+			champClones = new GameObject[persistentData.championships.Length];
+		}
+		for(i = 0; i < persistentData.championships.Length; i++)
+		{
+			if(champClones[i] == null)
+			{
+				champClones[i] = Instantiate(referenceEntryChamp, Vector3.zero, Quaternion.identity) as GameObject;
+				champClones[i].name = "referenceEntry" + (i + 1);
+				champClones[i].transform.parent = referenceEntryChamp.transform.parent;
+				champClones[i].transform.localScale = Vector3.one;
 			}
-		}else if (mode != MenuMode.tireTypeSelection) {
-			onlyInPaidVersion = true;
-			paidOnlySprite = FindChildGOByName( tireTypePanel, "PaidVersionOnlySprite");
-			bool showPaidOnlyVersion = (onlyInPaidVersion && ! persistentData.paidVersion);
-			paidOnlySprite.SetActive(showPaidOnlyVersion);
-
-			mode = MenuMode.tireTypeSelection;
-			pitchCamera.SetTarget(6, true, null, persistentData.vehicles[indexC].positionShiftZ);
 			
-			ToggleHandlingPanels(mode, "Tire Type");
+			FindChildGOByName(champClones[i], "champ").GetComponent<UISprite>().spriteName = "cup_" + persistentData.championships[i].cup;
 			
-			carDynamics.axles.frontAxle.wheels[0].steering = carDynamics.axles.frontAxle.wheels[1].steering = 1;
-			if (persistentData.vehicles[indexC].customizations.selectedSteeringAngleFactor != -1) {
-				steeringAngleSlider.value = persistentData.vehicles[indexC].customizations.selectedSteeringAngleFactor;
+			FindChildGOByName(champClones[i], "locker").SetActive(persistentData.championships[i].locked);
+			
+			if(!persistentData.championships[i].locked)
+			{
+				c++;
 			}
+		}
+		
+		if(referenceEntryChamp != null)
+		{
+			Destroy(referenceEntryChamp);
+			referenceEntryChamp = null;
+		}
+		
+		if(champsGrid != null)
+		{
+			champsGrid.repositionNow = true;
+		}
+		
+		champsUnlockedLabel.text = c + "/" + persistentData.championships.Length;
+		
+		int v = 0;
+		if(carClones == null)
+		{
+			carClones = new GameObject[persistentData.vehicles.Length];
+		}
+		for(i = 0; i < persistentData.vehicles.Length; i++)
+		{
+			if(carClones[i] == null)
+			{
+				carClones[i] = Instantiate(referenceEntryCar, Vector3.zero, Quaternion.identity) as GameObject;
+				carClones[i].name = "referenceEntry" + (i + 1);
+				carClones[i].transform.parent = referenceEntryCar.transform.parent;
+				carClones[i].transform.localScale = Vector3.one;
+			}
+			
+			UISprite snapshot = FindChildGOByName(carClones[i], "car").GetComponent<UISprite>();
+			snapshot.spriteName = "CarIcon_" + persistentData.vehicles[persistentData.vehiclesFree[i]].name;
+
+			if(!persistentData.vehicles[persistentData.vehiclesFree[i]].customizations.owned)
+			{
+				snapshot.color = new Color(0.25f, 0.25f, 0.25f);
+			}
+			else
+			{
+				snapshot.color = Color.white;
+			}
+			
+			snapshot.MakePixelPerfect();
+			
+			UISprite locker = FindChildGOByName(carClones[i], "locker").GetComponent<UISprite>();
+			locker.gameObject.SetActive(!persistentData.vehicles[persistentData.vehiclesFree[i]].customizations.owned);
+			
+			if(persistentData.vehicles[persistentData.vehiclesFree[i]].customizations.owned)
+			{
+				v++;
+			}
+		}
+		
+		if(referenceEntryCar != null)
+		{
+			Destroy(referenceEntryCar);
+			referenceEntryCar = null;
+		}
+		
+		if(carsGrid != null)
+		{
+			carsGrid.repositionNow = true;
+		}
+		
+		vehiclesUnlockedLabel.text = v + "/" + persistentData.vehicles.Length;
+		
+		int t = 0;
+		i = 0;
+		if(trackClones == null)
+		{
+			trackClones = new GameObject[persistentData.tracks.Length];
+		}
+		foreach(Track track in persistentData.tracks)
+		{
+			if(trackClones[i] == null)
+			{
+				trackClones[i] = Instantiate(referenceEntryTrack, Vector3.zero, Quaternion.identity) as GameObject;
+				trackClones[i].name = "referenceEntry" + (i + 1);
+				trackClones[i].transform.parent = referenceEntryTrack.transform.parent;
+				trackClones[i].transform.localScale = Vector3.one;
+			}
+			
+			UISprite tractSprite = FindChildGOByName(trackClones[i], "track").GetComponent<UISprite>();
+			tractSprite.spriteName = track.spriteName;
+
+			if(track.locked)
+			{
+				tractSprite.color = new Color(0.25f, 0.25f, 0.25f);
+			}
+			else
+			{
+				tractSprite.color = Color.white;
+			}
+			
+			FindChildGOByName(trackClones[i], "locker").SetActive(track.locked);
+			if(!track.locked)
+			{
+				t++;
+			}
+			i++;
+		}
+		
+		if(referenceEntryTrack != null)
+		{
+			Destroy(referenceEntryTrack);
+			referenceEntryTrack = null;
+		}
+		
+		if(tracksGrid != null)
+		{
+			tracksGrid.repositionNow = true;
+		}
+		
+		tracksUnlockedLabel.text = t + "/" + persistentData.tracks.Length;
+		}
+	
+	public void OnSignButtonClick()
+	{
+		if(Cloud.Provider.IsSignedIn)
+		{
+			SignOut();
+		}
+		else
+		{
+			SignIn ();
 		}
 	}
 	
-	public void OnDriftTireClick() {
-		isSelectionChanged = true;
+	private static void SignIn()
+	{
+		GooglePlayGamesCloudProvider.IsGuestUserDefault = false;
+		if (!Cloud.Provider.IsSignedIn)
+		{
+			Cloud.Provider.Initialize(Cloud.Provider.CloudSaveEnabled);
+		}
+	}
+
+	private void SignOut()
+	{
+		CloudServiceSingletonBase<GooglePlayGamesCloudProvider>.Instance.SignOut();
+		OnInitializeComplete();
+	}
+
+	// OnInitializeComplete event handler
+	private void OnInitializeComplete()
+	{
+		if (Cloud.Provider.IsSignedIn)
+		{			
+			Debug.Log("Cloud.Provider.IsSignedIn=true");
+			PlayerPrefs.SetString("IsSignedIn", "true");
+			PlayerPrefs.Save();
+			
+			googleSigninSignOutSprite.spriteName = "GoogleSignOutButton";
+			cloudButton.isEnabled = true;
+			
+			cloudButton.gameObject.GetComponent<UISprite>().color = Color.white;
+		}
+		else
+		{
+			Debug.Log("Cloud.Provider.IsSignedIn=false");
+			PlayerPrefs.SetString("IsSignedIn", "false");
+			PlayerPrefs.Save();
+			
+			googleSigninSignOutSprite.spriteName = "GoogleSignInButton";
+			cloudButton.isEnabled = false;
+			
+			cloudButton.gameObject.GetComponent<UISprite>().color = Color.white * 0.5f;
+		}
+	}
+
+	private void OnCloudSaveClick()
+	{
+		Debug.Log("OnCloudSaveClick");
 		
-		persistentData.vehicles[indexC].customizations.selectedTireTypeIndex = 0;
-		persistentData.ApplyTireTuning(carDynamics, indexC,true);
+		ShowDialogPanel("\n\nSaving Local Data To The Cloud...", false);
+		showDialogPanelOnCloudSaveComplete = true;
+
+		persistentData.SaveLocalDataToCloud(persistentData.vehicles.Length, persistentData.championships.Length, -1, true);
 	}
 	
-	public void OnRaceTireClick() {
-		isSelectionChanged = true;
+	private void OnCloudSaveComplete(bool success)
+	{
+		Debug.Log("OnCloudSaveComplete: " + success);
 		
-		persistentData.vehicles[indexC].customizations.selectedTireTypeIndex = 1;
-		persistentData.ApplyTireTuning(carDynamics, indexC,true);
+		if(showDialogPanelOnCloudSaveComplete)
+		{
+			if (success)
+			{
+				ShowDialogPanel("\n\nCloud Save Process Completed Successfully.", true);
+			}
+			else
+			{
+				ShowDialogPanel("\n\nCloud Save Process Failed. Please Try Again Later.", true);
+			}
+		}
+		showDialogPanelOnCloudSaveComplete = false;
 	}
+	
+	private void OnCloudLoadClick()
+	{
+		Debug.Log("OnCloudLoadClick");
 
-	private void OnSelectWeightDistrClick() {
-		if (mode == MenuMode.carSelection &&  !isItemOwned){
-			if (onlyInPaidVersion && !persistentData.paidVersion){
-				ShowBuyPanelFreeVersion();
-			}else{
-				//show Locked panel
-				string message = "Locked\n\n";
-				message += "Buy this car before applying any customization\n";
-				ShowDialogPanel(message, true);
+		ShowDialogPanel("\n\nLoading Data From The Cloud...", false);
+		Cloud.Provider.Storage.Load();
+	}
+	
+	private void OnCloudLoadComplete(bool success)
+	{
+		Debug.Log("OnCloudLoadComplete: " + success);
+		
+		if (success)
+		{
+			if(newCloudValues)
+			{
+				newCloudValues = false;
+				ShowDialogPanel("\n\nNew Data Received From Cloud.", true);
 			}
-		}else if (mode != MenuMode.weightDistrSelection) {
-			onlyInPaidVersion = true;
-			paidOnlySprite = FindChildGOByName( weightDistrSlider.transform.parent.gameObject, "PaidVersionOnlySprite");
-			bool showPaidOnlyVersion = (onlyInPaidVersion && ! persistentData.paidVersion);
-			paidOnlySprite.SetActive(showPaidOnlyVersion);
-
-			mode = MenuMode.weightDistrSelection;
-			pitchCamera.SetTarget(5, true, null, persistentData.vehicles[indexC].positionShiftZ);
-
-			ToggleHandlingPanels(mode, "Weight Distribution Adjust");
-			
-			carDynamics.axles.frontAxle.wheels[0].steering = carDynamics.axles.frontAxle.wheels[1].steering = 0;
-			if (persistentData.vehicles[indexC].customizations.selectedWeightDistrFactor != -1) {
-				weightDistrSlider.value = persistentData.vehicles[indexC].customizations.selectedWeightDistrFactor;
+			else
+			{
+				ShowDialogPanel("\n\nNo New Data Received From Cloud.", true);
 			}
-			else {
-				OnResetWeightDistrClick();
+		}
+		else
+		{
+			if (Cloud.Provider.IsSignedIn)
+			{
+				ShowDialogPanel("\n\nCloud Load Process Failed. Please Try Again Later.", true);
 			}
 		}
 	}
 
-	public void OnChangeWeightDistrClick() {
-		isSelectionChanged = true;
+	private void OnNewCloudValues(string[] changedKeys)
+	{
+		Debug.Log("OnNewCloudValues");
 		
-		persistentData.vehicles[indexC].customizations.selectedWeightDistrFactor = UIProgressBar.current.value;
-		persistentData.ApplyWeightDistrTuning(carDynamics, indexC, UIProgressBar.current.value);
+		newCloudValues = true;
 		
-		WeightDistrValue.text = (carDynamics.frontRearWeightRepartition * 100) + ":" + (100 - (carDynamics.frontRearWeightRepartition * 100));
-	}
+		persistentData.LoadCloudDataToLocal();
 
-	public void OnResetWeightDistrClick() {
-		weightDistrSlider.value = 0.5f;
+		UpdatePlayerUI();
+		UpdateIndexes();
+		UpdatePlayerProfilePanel();
+
+		// Load first vehicle
+		LoadVehicle();		
+	}
+	
+	private void OnDestroy()
+	{
+		Cloud.Provider.OnNewCloudValues -= OnNewCloudValues;
+		Cloud.Provider.OnCloudLoadComplete -= OnCloudLoadComplete;
+		Cloud.Provider.OnCloudSaveComplete -= OnCloudSaveComplete;
+		Cloud.Provider.OnInitializeComplete -= OnInitializeComplete;
+	}
+	
+	private static List<PlayerLocalScore> playerLocalScores = new List<PlayerLocalScore>(10);
+
+	private void OnFlagClick(GameObject sender)
+	{
+		persistentData.countryDetection.countryCode = sender.GetComponent<UISprite>().spriteName;
+			
+		persistentData.countryDetection.countryName = sender.transform.parent.GetComponentInChildren<UILabel>().text;
+		persistentData.countryDetection.continentName = persistentData.countryDetection.countryData.GetContinentName(persistentData.countryDetection.countryCode);
+		
+		if(LeaderboardPanel.activeInHierarchy && leaderboardOnlineCountryChk.value)
+		{
+			HideLeaderboardClones();
+			LoadOnlineLeaderboard(persistentData.countryDetection.countryCode);
+		}
+		
+		PlayerPrefs.SetString("CountryCode", persistentData.countryDetection.countryCode + "");
+		PlayerPrefs.Save();
+		
+		CloudVariables.countryCode = persistentData.countryDetection.countryCode;
+		Cloud.Provider.Storage.Save();
+	}
+	
+	private void SubmitScore()
+	{
+		if(persistentData.tracks[persistentData.selectedTrack].points >= persistentData.minScoreForLeaderboard || persistentData.tracks[persistentData.selectedTrack].timeMultiplier > 1f)
+		{
+			if(persistentData.leaderboardOnlineWorld)
+			{
+				SaveOnlineLeaderboard();
+			}
+		}
+		
+		SaveLocalLeaderboard();
+	}
+	
+	public void ShowAndRenderLeaderboard()
+	{
+		LoadLeaderboard();
+		ShowLeaderboardPanel();
+	}
+	
+	private static Unibiller Unibiller;
+	
+	public void OnSliderMusicVolumeChange()
+	{
+		menuMusicIntro.volume = UIProgressBar.current.value;
+		menuMusicLoop.volume = UIProgressBar.current.value;
+	}
+	
+	public void OnSliderSoundsVolumeChange()
+	{
+		AudioListener.volume = UIProgressBar.current.value;
+	}
+	
+	private void OnCancelVolumeChange()
+	{
+		menuMusicIntro.volume = persistentData.musicVolume;
+		menuMusicLoop.volume = persistentData.musicVolume;
+
+		AudioListener.volume = persistentData.soundsVolume;
+	}
+	
+	private void HideLeaderboardClones()
+	{
+		leaderboardScrollView.ResetPosition();
+		leaderboardError.SetActive(false);
+		if(leaderboardClones != null)
+		{
+			for(i = 0; i < leaderboardClones.Length; i++)
+			{
+				leaderboardClones[i].SetActive(false);
+			}
+		}
 	}
 }
