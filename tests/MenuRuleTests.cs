@@ -5,8 +5,8 @@ using com.shephertz.app42.paas.sdk.csharp.storage;
 using UnityEngine;
 using Xunit;
 
-// The rules the menu jobs rest on: what may be bought and when, what unlocks, how the leaderboards page and order,
-// what is refused; and the country detection of issue 4.
+// The rules the menu rests on: what may be bought and when, what unlocks, how the leaderboards page and order,
+// what is refused; and the country detection.
 public class MenuRuleTests {
 	const string Race = "send MenuManager OnRaceClick", Next = "send MenuManager OnNextClick";
 

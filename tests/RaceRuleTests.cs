@@ -3,7 +3,7 @@ using CodeStage.AntiCheat;
 using UnityEngine;
 using Xunit;
 
-// The rules the race jobs rest on: drift points and combos, the time multiplier, medals and cups, checkpoints
+// The rules the race rests on: drift points and combos, the time multiplier, medals and cups, checkpoints
 // and laps, the time limit; and the wrong-direction check of a reversed track.
 public class RaceRuleTests {
 	const string Race = Racing.Race, Right = Racing.Right, Next = Racing.Next;

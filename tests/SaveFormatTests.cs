@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using Xunit;
 
-// Job 24: what the save formats write reads back equal; XML tags and attributes parsed.
+// What the save formats write reads back equal; XML tags and attributes parsed.
 public class SaveFormatTests {
 
 	[Fact]

@@ -29,12 +29,12 @@ public static class Racing {
 	}
 }
 
-// Jobs 16 to 23: a race, its scoring, modes, ghost and replay, pause, HUD, cameras, audio and effects.
-public class RaceJobTests {
+// A race, its scoring, modes, ghost and replay, pause, HUD, cameras, audio and effects.
+public class RaceTests {
 	const string Race = Racing.Race, Right = Racing.Right, Next = Racing.Next;
 
 	[Fact]
-	public void Job16_TheRaceCountsDownCountsLapsAndKeepsTheResult() {
+	public void TheRaceCountsDownCountsLapsAndKeepsTheResult() {
 		Racing.NewDevice();
 		Play.Start();	// a first start that only shows the menu
 		Play.Restart(Race, Right, Next, Next, "wait 2.5");
@@ -79,7 +79,7 @@ public class RaceJobTests {
 	}
 
 	[Fact]
-	public void Job17_DriftsScoreWithCombosAndAHitLosesThePartialPoints() {
+	public void DriftsScoreWithCombosAndAHitLosesThePartialPoints() {
 		Racing.NewDevice();
 		Play.Start(Racing.Docks);
 		PointsManager points = Racing.On<PointsManager>();
@@ -108,7 +108,7 @@ public class RaceJobTests {
 	}
 
 	[Fact]
-	public void Job18_TimeAttackScoresTheTimeAndFreeRideHasNoLaps() {
+	public void TimeAttackScoresTheTimeAndFreeRideHasNoLaps() {
 		Racing.NewDevice();
 		Play.Start(Race, Right, "set timeAttackRaceChk true", Next, Next, "wait 5.5", "drive 120 0 1");
 		Assert.Equal("00:00:00", Play.Label("timer"));
@@ -145,7 +145,7 @@ public class RaceJobTests {
 	}
 
 	[Fact]
-	public void Job19_TheBestRaceIsSavedAsAGhostRacedAgainstAndReplayed() {
+	public void TheBestRaceIsSavedAsAGhostRacedAgainstAndReplayed() {
 		Racing.NewDevice();
 		Play.Start(Racing.Docks);
 		Play.Do("drive 100 0 1", "enter StartPoint", "drive 90 25 3", "drive 90 0 2");
@@ -187,7 +187,7 @@ public class RaceJobTests {
 	}
 
 	[Fact]
-	public void Job20_PausePhotoRestartMainMenuAndQuit() {
+	public void PausePhotoRestartMainMenuAndQuit() {
 		Racing.NewDevice();
 		Play.Start(Racing.Docks);
 		Play.Do("drive 100 0 1", "enter StartPoint", "key Escape");
@@ -229,7 +229,7 @@ public class RaceJobTests {
 	}
 
 	[Fact]
-	public void Job21_IntroDashboardAndThrottleSliderFollowTheCarAndTheOptions() {
+	public void IntroDashboardAndThrottleSliderFollowTheCarAndTheOptions() {
 		Racing.NewDevice();
 		Play.Start("set UnitMphChk true", "set throttleSliderChk true", "send OptionsOkButton OnClick",
 			Race, Right, Right, Next, "send MenuManager OnBuyOkClick", Next, Next, "wait 3");
@@ -266,7 +266,7 @@ public class RaceJobTests {
 	}
 
 	[Fact]
-	public void Job22_CamerasFollowChangeAndAreKept() {
+	public void CamerasFollowChangeAndAreKept() {
 		Racing.NewDevice();
 		Play.Start(Racing.Docks);
 		CarCameras cameras = Racing.On<CarCameras>();
@@ -317,7 +317,7 @@ public class RaceJobTests {
 	}
 
 	[Fact]
-	public void Job23_MusicVolumesMinimapSparksLightsAndTrackEffects() {
+	public void MusicVolumesMinimapSparksLightsAndTrackEffects() {
 		Racing.NewDevice();
 		Play.Start(Race, Right, Next, Next, "wait 1");
 		RaceAudioManager audio = Play.Object("RaceManager").GetComponent<RaceAudioManager>();

@@ -5,12 +5,12 @@ using Trollpants.CloudOnce.CloudPrefs;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1 to 15: the garage menu from the start (boot scene, menu scene), played with the actions the start reads.
-public class MenuJobTests {
+// The garage menu from the start (boot scene, menu scene), played with the actions the start reads.
+public class MenuTests {
 	const string Race = "send MenuManager OnRaceClick", Next = "send MenuManager OnNextClick", Escape = "key Escape";
 
 	[Fact]
-	public void Job01_OldLocalSaveMovesToTheCloudAndLaterRunsLoadTheCloud() {
+	public void OldLocalSaveMovesToTheCloudAndLaterRunsLoadTheCloud() {
 		Play.NewDevice();
 		Play.Seed("cash", "5000");
 		Play.Seed("vehicle_1", "true");
@@ -34,7 +34,7 @@ public class MenuJobTests {
 	}
 
 	[Fact]
-	public void Job02_OptionsAreKeptAndApplied() {
+	public void OptionsAreKeptAndApplied() {
 		Play.NewDevice();
 		Play.Start("set UnitMphChk true", "set musicVolumeSld 0.3", "set showGhostOffChk true", "send OptionsOkButton OnClick");
 		Assert.Equal(0.3f, Play.Object("menuMusicIntro").GetComponent<AudioSource>().volume, 3);
@@ -47,7 +47,7 @@ public class MenuJobTests {
 	}
 
 	[Fact]
-	public void Job03_SignInSaveToTheCloudAndLoadOnAnotherPhone() {
+	public void SignInSaveToTheCloudAndLoadOnAnotherPhone() {
 		Play.NewDevice();
 		Play.Start("send MenuManager OnSignButtonClick");
 		Assert.Equal("GoogleSignOutButton", Play.Sprite("googleSigninSignOutSprite"));
@@ -70,7 +70,7 @@ public class MenuJobTests {
 	}
 
 	[Fact]
-	public void Job04_TheChosenFlagIsShownAndKept() {
+	public void TheChosenFlagIsShownAndKept() {
 		Play.NewDevice();
 		Play.Start("send MenuManager ShowPlayerProfilePanel", "send MenuManager OnFlagClick Flag_JP");
 		Assert.Equal("JP", Play.Sprite("flagProfile"));
@@ -83,7 +83,7 @@ public class MenuJobTests {
 	}
 
 	[Fact]
-	public void Job05_ProfileShowsThePlayerAndTakesANewName() {
+	public void ProfileShowsThePlayerAndTakesANewName() {
 		Play.NewDevice();
 		Play.Start("send MenuManager ShowPlayerProfilePanel");
 		Assert.Equal("150000", Play.Label("PlayerProfilePanel/cash"));
@@ -100,7 +100,7 @@ public class MenuJobTests {
 	}
 
 	[Fact]
-	public void Job06_CarChoiceShowsNameCostSpecsAndCharts() {
+	public void CarChoiceShowsNameCostSpecsAndCharts() {
 		Play.NewDevice();
 		Play.Start(Race, Next);
 		Assert.Equal("Silvia S15", Play.Label("selectionName/Label"));
@@ -121,7 +121,7 @@ public class MenuJobTests {
 	}
 
 	[Fact]
-	public void Job07_BuyingACarWithCash() {
+	public void BuyingACarWithCash() {
 		Play.NewDevice();
 		Play.Start(Race, Next, "send MenuManager OnRightClick", "send MenuManager OnBuyClick");
 		Assert.StartsWith("Please confirm the purchase of this vehicle", Play.Label("buyLabel"));
@@ -139,7 +139,7 @@ public class MenuJobTests {
 	}
 
 	[Fact]
-	public void Job08_EngineUpgradeBoughtRaisesThePower() {
+	public void EngineUpgradeBoughtRaisesThePower() {
 		Play.NewDevice();
 		Play.Start(Race, Next, "send MenuManager OnTuningClick", "send MenuManager OnSelectPerformanceClick", "send MenuManager OnSelectEnginePerformanceClick");
 		Assert.Equal("Engine Stage 1", Play.Label("selectionName/Label"));
@@ -159,7 +159,7 @@ public class MenuJobTests {
 	}
 
 	[Fact]
-	public void Job09_HandlingTuningIsShownAndKeptPerCar() {
+	public void HandlingTuningIsShownAndKeptPerCar() {
 		Play.NewDevice();
 		Play.Start(Race, Next, "send MenuManager OnTuningClick", "send MenuManager OnSelectHandlingClick",
 			"send MenuManager OnSelectCamberClick", "set frontCamberSlider 0.8", "set rearCamberSlider 0.25");
@@ -178,7 +178,7 @@ public class MenuJobTests {
 	}
 
 	[Fact]
-	public void Job10_GearRatiosAreShownChangedAndReset() {
+	public void GearRatiosAreShownChangedAndReset() {
 		Play.NewDevice();
 		Play.Start(Race, Next, "send MenuManager OnTuningClick", "send MenuManager OnSelectTransmissionClick", "send MenuManager OnSelectGearRatiosClick");
 		Assert.Equal("3.3", Play.Label("gear1Slider/valueLabel"));
@@ -200,7 +200,7 @@ public class MenuJobTests {
 	}
 
 	[Fact]
-	public void Job11_BodyColorBoughtPaintsTheCar() {
+	public void BodyColorBoughtPaintsTheCar() {
 		Play.NewDevice();
 		Play.Start(Race, Next, "send MenuManager OnCustomizationClick", "send MenuManager OnSelectBodyColorClick");
 		Assert.Equal("Racing Red", Play.Label("selectionName/Label"));
@@ -219,7 +219,7 @@ public class MenuJobTests {
 	}
 
 	[Fact]
-	public void Job12_TrackAndRaceModeChosenThenTheRaceLoads() {
+	public void TrackAndRaceModeChosenThenTheRaceLoads() {
 		Play.NewDevice();
 		Play.Start(Race);
 		Assert.Equal("Track_Training", Play.Sprite("tracksPanel/trackSprite"));
@@ -240,7 +240,7 @@ public class MenuJobTests {
 	}
 
 	[Fact]
-	public void Job13_CareerShowsMedalsAndUnlocksTheNextChampionship() {
+	public void CareerShowsMedalsAndUnlocksTheNextChampionship() {
 		Play.NewDevice();
 		Play.Seed("maxPoints_rookie_docks", "65000");
 		Play.Seed("maxPoints_rookie_mountain", "30000");
@@ -262,7 +262,7 @@ public class MenuJobTests {
 	}
 
 	[Fact]
-	public void Job14_OnlineLeaderboardRowsOfOtherPlayers() {
+	public void OnlineLeaderboardRowsOfOtherPlayers() {
 		Play.NewDevice();
 		MenuRuleTests.Upload("Kenji", "docks", 900000, "01:10.200", "JP", 1);
 		MenuRuleTests.Upload("Greta", "docks", 950000, "01:09.900", "DE", 2);
@@ -282,7 +282,7 @@ public class MenuJobTests {
 	}
 
 	[Fact]
-	public void Job14_ARaceScoreIsSubmittedAndKeptWithTheEarlierOnes() {
+	public void ARaceScoreIsSubmittedAndKeptWithTheEarlierOnes() {
 		Racing.NewDevice();
 		foreach (string[] kept in new[] { new[] { "playerName0", "Earlier" }, new[] { "trackName0", "docks" }, new[] { "trackTime0", "01:30.000" }, new[] { "countryCode0", "" } })
 			PlayerPrefs.SetString(kept[0], kept[1]);
@@ -301,7 +301,7 @@ public class MenuJobTests {
 	}
 
 	[Fact]
-	public void Job15_ShopLinksAndDialogs() {
+	public void ShopLinksAndDialogs() {
 		Play.NewDevice();
 		Play.Start("send MenuManager ShowInAppPurchasePanel", "send Buy500000CoinsButton OnClick");
 		Assert.Equal("\n\nPlease wait...", Play.Label("lockedPanel/Label"));
