@@ -695,8 +695,8 @@ public class PersistentData : MonoBehaviour
 			
 			if(PlayerPrefsObscured.HasKey("championship_"+i+"_locked") && PlayerPrefsObscured.GetString("championship_"+i+"_locked", string.Empty)=="false"){
 				championships[i].locked=false;
-				foreach(Championship.Track pr in championships[i].tracks){
-					tracks[pr.index].locked=false;
+				foreach(Championship.Track track in championships[i].tracks){
+					tracks[track.index].locked=false;
 				}
 				
 				localDataFound=true;
