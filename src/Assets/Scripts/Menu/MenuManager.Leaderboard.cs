@@ -150,7 +150,7 @@ public partial class MenuManager : MonoBehaviour
     {
       Debug.Log(UIToggle.current.value);
       sortField = "score";
-      orderByKey = OrderByType.DESCENDING;
+      sortOrder = OrderByType.DESCENDING;
       SetLeaderboardRaceType();
     }
   }
@@ -162,7 +162,7 @@ public partial class MenuManager : MonoBehaviour
     {
       Debug.Log(UIToggle.current.value);
       sortField = "trackTime";
-      orderByKey = OrderByType.ASCENDING;
+      sortOrder = OrderByType.ASCENDING;
       SetLeaderboardRaceType();
     }
   }
@@ -591,7 +591,7 @@ public partial class MenuManager : MonoBehaviour
     {
       Debug.Log("RaceMode.driftRace");
       sortField = "score";
-      orderByKey = OrderByType.DESCENDING;
+      sortOrder = OrderByType.DESCENDING;
       if (!leaderboardDriftRaceChk.value)
       {
         leaderboardDriftRaceChk.value = true;
@@ -605,7 +605,7 @@ public partial class MenuManager : MonoBehaviour
     {
       Debug.Log("RaceMode.timeAttackRace");
       sortField = "trackTime";
-      orderByKey = OrderByType.ASCENDING;
+      sortOrder = OrderByType.ASCENDING;
       if (!leaderboardTimeAttackRaceChk.value)
       {
         leaderboardTimeAttackRaceChk.value = true;
@@ -730,8 +730,7 @@ public partial class MenuManager : MonoBehaviour
     if (countryCode != string.Empty)
     {
       Query q2 = QueryBuilder.Build(@"countryCode", countryCode, Operator.EQUALS);
-      Query q3 = QueryBuilder.CompoundOperator(q1, Operator.AND, q2);
-      query = q3;
+      query = QueryBuilder.CompoundOperator(q1, Operator.AND, q2);
     }
     else
     {
@@ -743,9 +742,9 @@ public partial class MenuManager : MonoBehaviour
       App42Log.SetDebug(true);
 
       Debug.Log(sortField);
-      Debug.Log(orderByKey);
+      Debug.Log(sortOrder);
     }
-    storageService.FindDocsWithQueryPagingOrderBy(dbName, collectionName, query, leaderboardClonesNumber, startingPoint, sortField, orderByKey, new UnityLoadingCallBack(this));
+    storageService.FindDocsWithQueryPagingOrderBy(dbName, collectionName, query, leaderboardClonesNumber, startingPoint, sortField, sortOrder, new UnityLoadingCallBack(this));
   }
 
   public void SaveOnlineLeaderboard()

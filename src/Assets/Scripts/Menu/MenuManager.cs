@@ -171,7 +171,7 @@ public partial class MenuManager : MonoBehaviour
 	private StorageService  storageService;
 	private string dbName;
 	private string collectionName;
-	private string sortField, orderByKey;
+	private string sortField, sortOrder;
 	
 	private float currentMousePositon;
 	public float deltaPosition;
