@@ -164,7 +164,7 @@ public partial class MenuManager : MonoBehaviour
 		int divElements = 7; 
 		float onePieceOfPowerTorque = (1f/(float)divElements);
 		float torqueFactor = 2;
-		float powerFactor = 7 - torqueFactor;
+		float powerFactor = divElements - torqueFactor;
 		float k = onePieceOfPowerTorque * torqueFactor;
 		float j = onePieceOfPowerTorque * powerFactor;
 
@@ -173,7 +173,7 @@ public partial class MenuManager : MonoBehaviour
 		int maxPowerPixelY = Mathf.RoundToInt((upgradedMaxPower / drivetrain.maxPower) * gridTexture.height * j);
 
 		float engineMultiplier = (drivetrain.externalMultiplier - 1) + (drivetrain.externalTurboPressure * 0.5f) * 0.675f;		
-		multiplier = (Mathf.Ceil((float)engineMultiplier / 0.3f)) - 1;
+		multiplier = (Mathf.Ceil(engineMultiplier / 0.3f)) - 1;
 		if (multiplier < 0)
 		{
 			multiplier = 0;
@@ -181,16 +181,16 @@ public partial class MenuManager : MonoBehaviour
 		else if (multiplier >= 1)
 		{
 			float extraAmountN = 0.3f / Mathf.Clamp((multiplier - 1) * (multiplier - 1), 1, (multiplier - 1)* (multiplier - 1));
-			multiplier = (Mathf.Ceil((float)engineMultiplier / 0.3f + extraAmountN)) - 1;
+			multiplier = (Mathf.Ceil(engineMultiplier / 0.3f + extraAmountN)) - 1;
 		}
 
 		float curveFactorExtraAmount = 0;
 		if (multiplier >= 4)
 		{
-			curveFactorExtraAmount = (float)multiplier / 4 * 0.05f;
+			curveFactorExtraAmount = multiplier / 4 * 0.05f;
 		}
 
-		curveFactor = Mathf.Clamp01(1 - (onePieceOfPowerTorque * (float)multiplier) + curveFactorExtraAmount);
+		curveFactor = Mathf.Clamp01(1 - (onePieceOfPowerTorque * multiplier) + curveFactorExtraAmount);
 
 		float myMultiplier = 1;
 		if(persistentData.vehicles[indexC].customizations.isTurboAfterMarket)
