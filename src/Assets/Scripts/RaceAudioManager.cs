@@ -21,7 +21,7 @@ public class RaceAudioManager : MonoBehaviour
 	private bool							timerStarted;
 	private float							timer;
 	private int								randomIndex;
-	private int								i;
+	private int								nextMusicIndex;
 	private int								nextRandomIndex;
 
 	public float							raceCountDownVolume				= 1f;
@@ -162,7 +162,7 @@ public class RaceAudioManager : MonoBehaviour
 		}
 		else
 		{
-			musicIndex = i;
+			musicIndex = nextMusicIndex;
 		}
 		backgroundMusicSource.clip				= (AudioClip)Resources.Load(backgroundMusics[musicIndex]);
 		Resources.UnloadUnusedAssets();
@@ -178,7 +178,7 @@ public class RaceAudioManager : MonoBehaviour
 
 		// Listen to the new song
 		backgroundMusicSource.Play();
-		i++;
+		nextMusicIndex++;
 	}
 
 	void	Update ()
@@ -205,11 +205,11 @@ public class RaceAudioManager : MonoBehaviour
 				if (!backgroundMusicSource.isPlaying)
 				{
 					// If we listened to all our background musics, then replay the last one. (lazy way but works :p)
-					if (i == backgroundMusics.Length)
+					if (nextMusicIndex == backgroundMusics.Length)
 					{
 						if (loopBackgroundMusic)
 						{
-							i = backgroundMusics.Length - 1;
+							nextMusicIndex = backgroundMusics.Length - 1;
 							PlayMusic();
 						}
 					}

@@ -104,7 +104,7 @@ public class CarCameras : MonoBehaviour {
 			lastCameraPosition = activeCameraTransform.position;
 
 		if (cameras[activeCameraIndex].target == null) {									//If the target is left null then constraint the camera to this transform. Usefull for constraing camera to a car wheel for example
-			cameras[activeCameraIndex].target = transform as Transform;
+			cameras[activeCameraIndex].target = transform;
 		}
 		
 		ChangeParentTarget( cameras[activeCameraIndex].target );	//Find the parentTarget transofrom with a rigidbody using the target transform as a starting point. 
@@ -154,12 +154,12 @@ public class CarCameras : MonoBehaviour {
 	
 	void OnDrawGizmos () {
 		if (activeCameraTransform != null) {
-			Vector3 pp = new Vector3 (myActiveCamera.target.position.x, activeCameraTransform.position.y , myActiveCamera.target.position.z); //origo
-			Vector3 pp2 = activeCameraTransform.position;
-			Vector3 pp3 = pp2 - pp;
+			Vector3 targetPos = new Vector3 (myActiveCamera.target.position.x, activeCameraTransform.position.y , myActiveCamera.target.position.z); //origo
+			Vector3 cameraPos = activeCameraTransform.position;
+			Vector3 targetCamRay = cameraPos - targetPos;
 			Gizmos.color = Color.black;
-			Gizmos.DrawSphere (pp, 0.1f);
-			Gizmos.DrawRay(pp, pp3);
+			Gizmos.DrawSphere (targetPos, 0.1f);
+			Gizmos.DrawRay(targetPos, targetCamRay);
 		}
 	}
 	
@@ -347,9 +347,8 @@ public class CarCameras : MonoBehaviour {
 			Vector3 targetPosition = lastCameraPosition
 				- activeCameraTransform.forward * (myActiveCamera.distance + veloDistance)
 					+ Vector3.up * myActiveCamera.height;
-			Vector3 position = targetPosition;
 			
-			activeCameraTransform.position = position;
+			activeCameraTransform.position = targetPosition;
 			
 		} else if (myActiveCamera.type == CarCameras.Types.HeadPhysics) {			//Head Physics position the head
 			Vector3 compTransform = -activeCameraTransform.forward * myActiveCamera.distance - (deltaMovement.z * myActiveCamera.position.forward + deltaMovement.y * myActiveCamera.position.up + deltaMovement.x * myActiveCamera.position.right);
@@ -368,9 +367,8 @@ public class CarCameras : MonoBehaviour {
 				veloDistance += Mathf.Clamp((drivetrain.velo / distanceDamping) - veloDistance, -1 / distanceDamping, 1 / distanceDamping);
 			}
     		Vector3 targetPosition = myTransform.position - activeCameraTransform.forward*(myActiveCamera.distance + veloDistance) + Vector3.up*myActiveCamera.height;
-			Vector3 position = targetPosition;
 			
-			activeCameraTransform.position = position;
+			activeCameraTransform.position = targetPosition;
 		}
 	}
 	
@@ -422,12 +420,12 @@ public class CarCameras : MonoBehaviour {
 	}
 	
 	//Clamps the yAngle.. We dont wan't the camera to go upside down so we clmap its absolute value.
-	static float ClampAngle (float yawAngle, float min, float max) {
-		if (yawAngle < -360) {
-			yawAngle += 360;
-		} else if (yawAngle > 360) {
-			yawAngle -= 360;
+	static float ClampAngle (float angle, float min, float max) {
+		if (angle < -360) {
+			angle += 360;
+		} else if (angle > 360) {
+			angle -= 360;
 		}
-		return Mathf.Clamp(yawAngle, min, max);
+		return Mathf.Clamp(angle, min, max);
 	}
 }
