@@ -14,7 +14,6 @@ public class ModalPanelManager : MonoBehaviour
 		void		QuitRace()
 		{
 		label.text = "Are you sure you want to quit the race?";
-		UIButtonMessage	msg = buttonOK.GetComponent<UIButtonMessage>(); 
-		msg.functionName = "QuitRace";
+		buttonOK.GetComponent<UIButtonMessage>().functionName = "QuitRace";
 		}
 }

@@ -15,7 +15,7 @@ public class OnTriggerDisable : MonoBehaviour {
 			int counter = 0;
 			foreach (Transform _transform in _allTransforms) {
 				if (_transform != transform) {
-					transforms [counter] = (Transform)_transform;
+					transforms [counter] = _transform;
 					counter++;
 				}
 			}

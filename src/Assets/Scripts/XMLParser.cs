@@ -67,7 +67,7 @@ class XMLParser{
             for (int i = 0; i < attributesArray.Length; i++)
             {
 
-                string currentAttribute = attributesArray[i].ToString();
+                string currentAttribute = attributesArray[i];
 
                 if (currentAttribute != "/" && currentAttribute != "")
                 {
@@ -76,8 +76,8 @@ class XMLParser{
                     string[] currentAttributeData = currentAttribute.Split("="[0]);
 
 
-                    string name = currentAttributeData[0].ToString();
-                    string value = currentAttributeData[1].ToString();
+                    string name = currentAttributeData[0];
+                    string value = currentAttributeData[1];
 
 
                     // remove speech

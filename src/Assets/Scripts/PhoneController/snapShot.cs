@@ -84,27 +84,27 @@ public class snapShot{
 
         json.Clear();
 
-        json.Add("px", System.Convert.ToSingle(px).ToString(CultureInfo.InvariantCulture));
-        json.Add("py", System.Convert.ToSingle(py).ToString(CultureInfo.InvariantCulture));
-        json.Add("pz", System.Convert.ToSingle(pz).ToString(CultureInfo.InvariantCulture));
+        json.Add("px", px.ToString(CultureInfo.InvariantCulture));
+        json.Add("py", py.ToString(CultureInfo.InvariantCulture));
+        json.Add("pz", pz.ToString(CultureInfo.InvariantCulture));
 
-        json.Add("qx", System.Convert.ToSingle(qx).ToString(CultureInfo.InvariantCulture));
-        json.Add("qy", System.Convert.ToSingle(qy).ToString(CultureInfo.InvariantCulture));
-        json.Add("qz", System.Convert.ToSingle(qz).ToString(CultureInfo.InvariantCulture));
-        json.Add("qw", System.Convert.ToSingle(qw).ToString(CultureInfo.InvariantCulture));
+        json.Add("qx", qx.ToString(CultureInfo.InvariantCulture));
+        json.Add("qy", qy.ToString(CultureInfo.InvariantCulture));
+        json.Add("qz", qz.ToString(CultureInfo.InvariantCulture));
+        json.Add("qw", qw.ToString(CultureInfo.InvariantCulture));
 
-        json.Add("vx", System.Convert.ToSingle(vx).ToString(CultureInfo.InvariantCulture));
-        json.Add("vy", System.Convert.ToSingle(vy).ToString(CultureInfo.InvariantCulture));
-        json.Add("vz", System.Convert.ToSingle(vz).ToString(CultureInfo.InvariantCulture));
+        json.Add("vx", vx.ToString(CultureInfo.InvariantCulture));
+        json.Add("vy", vy.ToString(CultureInfo.InvariantCulture));
+        json.Add("vz", vz.ToString(CultureInfo.InvariantCulture));
 
-        json.Add("vax", System.Convert.ToSingle(vax).ToString(CultureInfo.InvariantCulture));
-        json.Add("vay", System.Convert.ToSingle(vay).ToString(CultureInfo.InvariantCulture));
-        json.Add("vaz", System.Convert.ToSingle(vaz).ToString(CultureInfo.InvariantCulture));
+        json.Add("vax", vax.ToString(CultureInfo.InvariantCulture));
+        json.Add("vay", vay.ToString(CultureInfo.InvariantCulture));
+        json.Add("vaz", vaz.ToString(CultureInfo.InvariantCulture));
 
-        json.Add("motor_speed", System.Convert.ToSingle(motorSpeed).ToString(CultureInfo.InvariantCulture));
-        json.Add("car_speed", System.Convert.ToSingle(carSpeed).ToString(CultureInfo.InvariantCulture));
-        json.Add("slide_speed", System.Convert.ToSingle(slideSpeed).ToString(CultureInfo.InvariantCulture));
-        json.Add("steer", System.Convert.ToSingle(steer).ToString(CultureInfo.InvariantCulture));
+        json.Add("motor_speed", motorSpeed.ToString(CultureInfo.InvariantCulture));
+        json.Add("car_speed", carSpeed.ToString(CultureInfo.InvariantCulture));
+        json.Add("slide_speed", slideSpeed.ToString(CultureInfo.InvariantCulture));
+        json.Add("steer", steer.ToString(CultureInfo.InvariantCulture));
         json.Add("score", score.ToString());
         json.Add("gear", gear.ToString());
         json.Add("timestamp", string.Format(CultureInfo.InvariantCulture, "{0:F2}", (float)(Time.time * 1000d)));
