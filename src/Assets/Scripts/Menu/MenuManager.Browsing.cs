@@ -10,7 +10,7 @@ using com.shephertz.app42.paas.sdk.csharp.shoppingCart;
 using com.shephertz.app42.paas.sdk.csharp.timer_scheduler;
 using SimpleJSON;
 using UnityEngine;
-using uSequencer;
+using WellFired;
 using Debug = UnityEngine.Debug;
 
 public partial class MenuManager : MonoBehaviour

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using com.shephertz.app42.paas.sdk.csharp;
 using com.shephertz.app42.paas.sdk.csharp.storage;
-using uSequencer;
+using WellFired;
 using Trollpants.CloudOnce;
 
 public partial class MenuManager : MonoBehaviour

@@ -4,7 +4,7 @@ using System;
 using UnityEngine;
 using com.shephertz.app42.paas.sdk.csharp;
 using com.shephertz.app42.paas.sdk.csharp.storage;
-using uSequencer;
+using WellFired;
 using CodeStage.AntiCheat.ObscuredTypes;
 using CodeStage.AntiCheat;
 using Trollpants.CloudOnce;

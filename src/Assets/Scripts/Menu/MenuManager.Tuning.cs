@@ -31,7 +31,7 @@ public partial class MenuManager : MonoBehaviour {
 		}else if (mode != MenuMode.firmwareSelection) {			
 			mode = MenuMode.firmwareSelection;
 
-			pitchCamera.SetTarget(4, true, null, persistentData.vehicles[indexC].positionShiftZ);
+			pitchCamera.SetTarget((int)SectionType.tireTuningSection, true, null, persistentData.vehicles[indexC].positionShiftZ);
 			
 			tuningMenu.SetActive(false);
 			performanceMenu.SetActive(false);
@@ -114,7 +114,7 @@ public partial class MenuManager : MonoBehaviour {
 		}else if (mode != MenuMode.airIntakeSelection) {
 			mode = MenuMode.airIntakeSelection;
 
-			pitchCamera.SetTarget(4, true, null, persistentData.vehicles[indexC].positionShiftZ);
+			pitchCamera.SetTarget((int)SectionType.tireTuningSection, true, null, persistentData.vehicles[indexC].positionShiftZ);
 
 			tuningMenu.SetActive(false);
 			performanceMenu.SetActive(false);
@@ -197,7 +197,7 @@ public partial class MenuManager : MonoBehaviour {
 		}else if (mode != MenuMode.exhaustSelection) {
 			mode = MenuMode.exhaustSelection;
 
-			pitchCamera.SetTarget(4, true, null, persistentData.vehicles[indexC].positionShiftZ);
+			pitchCamera.SetTarget((int)SectionType.tireTuningSection, true, null, persistentData.vehicles[indexC].positionShiftZ);
 
 			tuningMenu.SetActive(false);
 			performanceMenu.SetActive(false);
