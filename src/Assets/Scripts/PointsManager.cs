@@ -186,8 +186,8 @@ public class PointsManager : MonoBehaviour
 			driftAngle = 0;
 		}
 
-		driftAngleFactor= (float)driftAngle * 0.1f ;
-		speedFactor = (float) drivetrain.velo * 0.1f ;
+		driftAngleFactor= driftAngle * 0.1f ;
+		speedFactor = drivetrain.velo * 0.1f ;
 		if(speedFactor < 1) {
 			totalFactor = driftAngleFactor * speedFactor * proximityFactor;	
 			}

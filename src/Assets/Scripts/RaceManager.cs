@@ -106,8 +106,8 @@ public class RaceManager : MonoBehaviour {
 	public GUITexture shareTexture;
 	public GUITexture logoTexture;
 	public GUITexture goBackTexture;
-	private bool test = false;
-	private bool oldTest = false;
+	private bool shareHit = false;
+	private bool oldShareHit = false;
 	private ParticleSystem particleSystem;
 	private float originalSize;
 	private bool isShareScreen;
@@ -536,18 +536,18 @@ public class RaceManager : MonoBehaviour {
 		if (isPhotoMode) {
 			AudioListener.pause = true;
 			
-			oldTest = test;
+			oldShareHit = shareHit;
 			
 			// hit detection mobile versus editor+flash
 			if (Input.GetMouseButton(0) && Input.touchCount == 0) {
-				test = shareTexture.HitTest(Input.mousePosition);
+				shareHit = shareTexture.HitTest(Input.mousePosition);
 			}
 			else if (Input.touchCount == 1) {
-				test = shareTexture.HitTest(Input.GetTouch(0).position);
+				shareHit = shareTexture.HitTest(Input.GetTouch(0).position);
 			}
 			
 			// only call once instead of every update
-			if (test && test != oldTest) {
+			if (shareHit && shareHit != oldShareHit) {
 				shareTexture.gameObject.SetActive(false);
 				goBackTexture.gameObject.SetActive(false);
 				isShareScreen = true;
@@ -555,17 +555,17 @@ public class RaceManager : MonoBehaviour {
 				StartCoroutine(SaveAndShare());
 			}
 			
-			bool test2 = false;
+			bool goBackHit = false;
 			// hit detection mobile versus editor+flash
 			if (Input.GetMouseButton(0) && Input.touchCount == 0) {
-				test2 = goBackTexture.HitTest(Input.mousePosition);
+				goBackHit = goBackTexture.HitTest(Input.mousePosition);
 			}
 			else if (Input.touchCount == 1) {
-				test2 = goBackTexture.HitTest(Input.GetTouch(0).position);
+				goBackHit = goBackTexture.HitTest(Input.GetTouch(0).position);
 			}
 			
 			// if pressing the exit button
-			if (test2) {
+			if (goBackHit) {
 				EnablePauseMode();
 			}
 		}
@@ -1296,8 +1296,8 @@ public class RaceManager : MonoBehaviour {
 	public void EnablePhotoMode() {
 		isPhotoMode = true;
 		
-		test = false;
-		oldTest = false;
+		shareHit = false;
+		oldShareHit = false;
 		isPaused = true;
 		
 		if (replayManager.isActive) {
