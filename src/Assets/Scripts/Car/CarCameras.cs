@@ -57,7 +57,6 @@ public class CarCameras : MonoBehaviour {
 	public float x;
 	public float y;
 	float deltaPitchAngle;
-	float lastDist;
 	float curDist;
 	Vector3 deltaMovement;
 	Vector3 oldVelocity;
@@ -196,7 +195,6 @@ public class CarCameras : MonoBehaviour {
 				 } else { 
 					myActiveCamera.distance += Vector2.Distance(tempTouch.deltaPosition, tempTouch1.deltaPosition) * pinchSpeed * 0.01f; 
 				 }
-				 lastDist = curDist;
 			} else {
 				if (Input.GetAxis("Mouse ScrollWheel") != 0) {
 					myActiveCamera.distance += Input.GetAxis("Mouse ScrollWheel");

@@ -22,7 +22,6 @@ public class OrbitCamera : MonoBehaviour {
 	public float 			minimumDistance = 5.0f;
 	public float 			maximumDistance = 100.0f;
 	
-	float lastDist = 0.0f;
 	float curDist = 0.0f;
 	
 	float 					smoothTime 		= 0.3f;
@@ -93,7 +92,6 @@ public class OrbitCamera : MonoBehaviour {
 					}else{
 						distance += Vector2.Distance(touchZero.deltaPosition, touchOne.deltaPosition) * pinchSpeed * 0.01f;
 					}
-					lastDist = curDist;
 					pinched = true;
 				}
 			}

@@ -58,7 +58,6 @@ public class PitchCamera : MonoBehaviour
 	
 	// our yaw angle
 	public float			yaw 			= 0f;
-	private float			lastDist;
 	private float			curDist;
 	
 	// Smoothed versions of our yaw and pitch angles
@@ -209,7 +208,6 @@ public class PitchCamera : MonoBehaviour
 					cameraLocations[activeLocation].distance 	+= Vector2.Distance(touchZero.deltaPosition, touchOne.deltaPosition) * pinchSpeed * 0.01f;
 				
 				// Save the new distance as the last distance
-				lastDist 			= curDist;
 			}
 			// Else, we can also use the mouse wheel to zoom the camera
 			else
